@@ -1,0 +1,43 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Reads version data from the Android PackageManager through JNI, so it works only on an Android
+/// device.
+/// </summary>
+public class AppSettings
+{
+	public static string  version
+	{
+		get
+		{
+			string versionString = null;
+			var packageInfo = GetPackageInfo ();
+			versionString = packageInfo.Get<string>("versionName");
+			return versionString;
+		}
+	}
+
+	public static int buildNumber
+	{
+		get
+		{
+			int buildNumberValue = 0;
+			var packageInfo = GetPackageInfo ();
+			buildNumberValue = packageInfo.Get<int> ("versionCode");
+			return buildNumberValue;
+		}
+	}
+
+	static AndroidJavaObject GetPackageInfo()
+	{
+		var unityPlayer = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
+		var activity = unityPlayer.GetStatic<AndroidJavaObject> ("currentActivity");
+		var context = activity.Call<AndroidJavaObject>("getApplicationContext");
+		var packageManager = context.Call<AndroidJavaObject>("getPackageManager");
+		var packageName = context.Call<String>("getPackageName");
+		// Flags 0 requests the package info with no extra fields.
+		var packageInfo = packageManager.Call<AndroidJavaObject> ("getPackageInfo", packageName, 0 );
+		return packageInfo;
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using Assets.Scripts.Framework.Services;
+
+/// <summary>
+/// Data Base (DB): A persistent storage platform for the game.
+/// </summary>
+public interface DB : Provider {
+
+    /// <summary>
+    /// Checks if the given key is stored on the disk.
+    /// </summary>
+    /// <returns><c>true</c>, if key was known, <c>false</c> otherwise.</returns>
+    /// <param name="key">Key.</param>
+    bool HasKey(string key);
+
+    /// <summary>
+    /// Every setter takes a flush flag; passing true persists the value at once, otherwise the
+    /// write waits for Flush. Each getter takes a def value to return when the key is absent.
+    /// </summary>
+    void SetFloat(string key, float value, bool flush = false);
+    float GetFloat(string key, float def);
+
+    void SetLong(string key, long value, bool flush = false);
+    long GetLong(string key, long def);
+
+    void SetInt(string key, int value, bool flush = false);
+    int GetInt(string key, int def);
+
+    void SetString(string key, string value, bool flush = false);
+    string GetString(string key, string def);
+
+    void SetBool(string key, bool value, bool flush = false);
+    bool GetBool(string key, bool def);
+
+    void Remove(string key);
+
+    void Flush();
+
+    /// <summary>
+    /// Listeners are registered per key, and removal needs the same delegate instance.
+    /// </summary>
+    void AddKeyListener(string key, Action onChange);
+    void RemoveKeyListener(string key, Action onChange);
+
+}

@@ -1,0 +1,14 @@
+namespace Facebook.Unity.Mobile
+{
+    /// <summary>
+    /// Mobile-only completions; each receives the raw message string.
+    /// </summary>
+    internal interface IMobileFacebookCallbackHandler : IFacebookCallbackHandler
+    {
+        void OnAppInviteComplete(string message);
+
+        void OnFetchDeferredAppLinkComplete(string message);
+
+        void OnRefreshCurrentAccessTokenComplete(string message);
+    }
+}

@@ -1,0 +1,5 @@
+public interface IStoreRequest
+{
+    void Destroy();
+    void Execute();
+}

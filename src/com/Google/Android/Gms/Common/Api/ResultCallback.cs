@@ -1,0 +1,11 @@
+namespace Com.Google.Android.Gms.Common.Api
+{
+	/// <summary>
+	/// R is bound to Result, so onResult can always read getStatus.
+	/// </summary>
+	public interface ResultCallback<R>
+		where R : Result
+	{
+		void onResult(R arg_Result_1);
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+using Com.Google.Android.Gms.Common.Api;
+
+
+namespace Com.Google.Android.Gms.Games.Stats
+{
+	/// <summary>
+	/// Extends Result, so getStatus is available alongside getPlayerStats.
+	/// </summary>
+	public interface Stats_LoadPlayerStatsResult : Result
+	{
+		PlayerStats getPlayerStats();
+	}
+}
