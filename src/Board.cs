@@ -119,7 +119,7 @@ public class Board : MonoBehaviour, IBoard, ISaveNode, MessageBus.Subscriber
 				callbackCreation (savedPiece.blocks, type);
 				IPiece piece = pieceTray.LastCreatedPiece;
 				int rotationCount = savedPiece.rotation / 90;
-				for (int i = 0; i < rotationCount; i++) {
+				for (int i = 0; piece != null && i < rotationCount; i++) {
 					piece.Rotate ();
 				}
 			} else {
@@ -388,6 +388,8 @@ public class Board : MonoBehaviour, IBoard, ISaveNode, MessageBus.Subscriber
 
 						if (result != null) {
 							CheckForMerges (new List<GridSystem.GridBlock> () { result }, mergeAction_x.chainID);
+						} else if (chainID != null) {
+							_messageBus.Publish (new MessageBus.Event (MessageBus.Topic.MERGE_CHAIN_END, this, new Dictionary<string, object> (){ { "chainID", chainID } }));
 						}
 					};
 

@@ -22,7 +22,7 @@ public class ButtonAudio : MonoBehaviour
 			return;
 		}
 
-		if (effect == AudioService.Dictionary.Effect.DEFAULT) 
+		if (effect == AudioService.Dictionary.Effect.NONE) 
 		{
 			ServiceLocator.GetAudio().PlayEffect(AudioService.Dictionary.Effect.CLICK);
 		}

@@ -17,20 +17,20 @@ public interface DB : Provider {
     /// Every setter takes a flush flag; passing true persists the value at once, otherwise the
     /// write waits for Flush. Each getter takes a def value to return when the key is absent.
     /// </summary>
-    void SetFloat(string key, float value, bool flush = false);
-    float GetFloat(string key, float def);
+    void SetFloat(string key, float value, bool save = false);
+    float GetFloat(string key, float defaultValue = 0f);
 
-    void SetLong(string key, long value, bool flush = false);
-    long GetLong(string key, long def);
+    void SetLong(string key, long value, bool save = false);
+    long GetLong(string key, long defaultValue = 0);
 
-    void SetInt(string key, int value, bool flush = false);
-    int GetInt(string key, int def);
+    void SetInt(string key, int value, bool save = false);
+    int GetInt(string key, int defaultValue = 0);
 
-    void SetString(string key, string value, bool flush = false);
-    string GetString(string key, string def);
+    void SetString(string key, string value, bool save = false);
+    string GetString(string key, string defaultValue = null);
 
-    void SetBool(string key, bool value, bool flush = false);
-    bool GetBool(string key, bool def);
+    void SetBool(string key, bool value, bool save = false);
+    bool GetBool(string key, bool defaultValue = false);
 
     void Remove(string key);
 

@@ -132,8 +132,7 @@ public class DataTracker : MonoBehaviour, Provider, ISaveNode, MessageBus.Subscr
         analyticsData.forcedOnePieceCount = forcedOnePieceCount;
         analyticsData.doublePieceCount = doublePieceCount;
         analyticsData.replacePieceBoosterClick = replacePieceBoosterClick;
-        // piecesPlaced is not written here, so after a load it starts again from zero while
-        // moveCount is restored.
+        analyticsData.piecesPlaced = piecesPlaced;
         analyticsData.chainCount = chainCount;
         gameData.analytics = analyticsData;
         return true;
@@ -156,6 +155,7 @@ public class DataTracker : MonoBehaviour, Provider, ISaveNode, MessageBus.Subscr
         doublePieceCount = analyticsData.doublePieceCount;
         replacePieceBoosterClick = analyticsData.replacePieceBoosterClick;
         chainCount = analyticsData.chainCount;
+        piecesPlaced = analyticsData.piecesPlaced;
         return true;
     }
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.Framework.Services;
-using Assets.Scripts.Framework.Services.GameService.HUD;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;

@@ -10,8 +10,8 @@ public interface Finance : Provider
     /// The outcome arrives through the success or failure callback, not a return value. The
     /// customPrice overload bypasses GetCost.
     /// </summary>
-    void Purchase(Item item, Action success, Action failure);
-    void Purchase(Item item, int customPrice, Action success, Action failure);
+    void Purchase(Item item, Action onSuccess, Action onFailure);
+    void Purchase(Item item, int customPrice, Action onSuccess, Action onFailure);
     bool HasBalanceFor(Item item);
     bool HasBalanceFor(int price);
     int GetCost(Item item);

@@ -81,7 +81,7 @@ public class Finger : MonoBehaviour
                         break;
                     }
                     // Text sits 3 world units above the hand.
-                    FloatingTextManager.CreateFloatingText("Tap!", gameObject.transform.position + new Vector3(0f, 3f, 0f), 80, canvas: rootCanvas);
+                    FloatingTextManager.CreateFloatingText("Tap!", gameObject.transform.position + new Vector3(0f, 3f, 0f), 80, parent: rootCanvas);
                     transform.localScale = new Vector3(0.8f, 0.8f, 1f);
                     yield return new WaitForSeconds(0.4f);
                     if (!_playTap)

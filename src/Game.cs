@@ -419,7 +419,7 @@ public class Game : MonoBehaviour, MessageBus.Subscriber
         // removed below.
         _isRestarting = true;
 
-		int updatedGameEndCount = ServiceLocator.GetDB().GetInt(GAME_END_COUNT, defaultValue: 0) + 1;
+		int updatedGameEndCount = ServiceLocator.GetDB().GetInt(GAME_END_COUNT, defaultValue: 0) + (didGameFinish ? 0 : 1);
 		ServiceLocator.GetDB().SetInt(GAME_END_COUNT, updatedGameEndCount, save: true);
 		StarterPackController.IncreaseNumberCounter();
 

@@ -1,5 +1,4 @@
 using Assets.Scripts.Framework.Services;
-using Assets.Scripts.Framework.Services.GameService.HUD;
 using System;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;

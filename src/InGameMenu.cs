@@ -38,7 +38,6 @@ public class InGameMenu : Menu, MessageBus.Subscriber {
 		ServiceLocator.GetFinance().AddBalanceUpdateListener(OnBalanceUpdate);
 
 		UpdateCoinColor();
-		// This handler is never removed in OnDestroy, unlike the others.
 		MergedServiceProvider.GetService<StoreManager>().OnStoreUpdate += HandleOnStoreUpdate;
 	}
 
@@ -46,6 +45,7 @@ public class InGameMenu : Menu, MessageBus.Subscriber {
 		_messageBus.Unsubscribe(MessageBus.Topic.SCORE_UPDATE, this);
 		ServiceLocator.GetHighScore().RemoveListener(OnHighScoreUpdate);
 		ServiceLocator.GetFinance().RemoveBalanceUpdateListener(OnBalanceUpdate);
+		MergedServiceProvider.GetService<StoreManager>().OnStoreUpdate -= HandleOnStoreUpdate;
 		MergedServiceProvider.GetService<UpdateManager>().OnUpdateAvailable -= HandleOnUpdateAvailable;
 	}
 

@@ -96,7 +96,7 @@ public class LevelManager : Assets.Scripts.Framework.Services.Provider
 		// of 50 gives 100.
 		int coinReward = (level - pendingLevelUp.previousLevel) * Configuration.DefaultConfiguration.levelCoinReward;
 		ServiceLocator.GetFinance().Reward(Reason.LEVEL_UP, coinReward);
-		ServiceLocator.GetAudio().PlayEffect(Dictionary.Effect.LEVEL_UP);
+		ServiceLocator.GetAudio().PlayEffect(AudioService.Dictionary.Effect.LEVEL_UP);
 
 		if(Configuration.DefaultConfiguration.showLevelPopup){
 			RewardMenu menu = menuManager.PresentMenu(MenuType.Reward) as RewardMenu;

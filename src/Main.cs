@@ -1,11 +1,9 @@
 using Assets.Scripts.Framework.Services;
-using Assets.Scripts.Game.Config;
+using Assets.Scripts.Game;
 using Assets.Scripts.Game.Data;
 using Assets.Scripts.Framework.UI;
 using Assets.Scripts.Framework.Util;
 using Assets.Scripts.Framework.Views;
-using Configuration = Assets.Scripts.Game.Config.Configuration;
-using GameSaveRepository = Assets.Scripts.Game.Repositories.GameSave;
 using Utils = Assets.Scripts.Framework.Util.Utils;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using MenuSystem;

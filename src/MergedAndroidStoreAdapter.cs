@@ -20,9 +20,7 @@ public class MergedAndroidStoreAdapter : AndroidStoreAdapter
 
 		var match = _REGEX.Match(product.priceText);
 
-		// A failed match still has four groups, all empty, so this check passes and an empty
-		// amount and currency are sent.
-		if(match.Groups.Count != 4)
+		if(!match.Success)
 		{
 			Debug.LogWarning("[STORE] Invalid price text. Cannot regex.");
 			return;

@@ -51,7 +51,7 @@ public class MessageBus : Provider
 
 		public IDictionary<string, System.Object> data;
 		
-		public Event(Topic topic, System.Object origin, IDictionary<string, System.Object> data)
+		public Event(Topic topic, System.Object origin = null, IDictionary<string, System.Object> data = null)
 		{
 			this.topic = topic;
 			this.origin = origin;

@@ -108,6 +108,16 @@ public class MultiPieceTray : PieceTray
 		return SpawnPieces (typePool, types, ignoreWeights);
 	}
 
+	public Piece[] SpawnPieces()
+	{
+		return SpawnPieces(null, null);
+	}
+
+	public Piece[] SpawnPieces(List<PieceType> pieceSimulation)
+	{
+		return SpawnPieces(null, pieceSimulation);
+	}
+
 	public Piece[] SpawnPieces(List<BlockType[]> typePool, List<PieceType> types, bool ignoreWeights = false)
 	{
 		// Refill only happens once every slot is empty; otherwise the current pieces are returned
@@ -127,7 +137,8 @@ public class MultiPieceTray : PieceTray
 					(Piece) pieceGenerator.Generate() :
 					(Piece) pieceGenerator.Generate(typePool != null ? typePool[i] : null, types[i], ignoreWeights);
 
-				int position = PositionPiece(piece);
+				int position = i;
+				piecesArray[i] = piece;
 
 				piece.transform.SetParent(PieceContainers[position]);
 				piece.transform.localPosition = Vector3.zero;

@@ -79,7 +79,7 @@ public class MultiPieceTrayBoard : Board
         // Pieces are rebuilt before rotation, since RotatePieces reads them back from the tray by
         // slot index.
         PieceData pieces = GetTrayPieces(gameData.multiPieceBoard.trayPieces);
-        ((MultiPieceTray)pieceTray).OverrideSpawnPieces(pieces.blocks, pieces.pieces, false);
+        ((MultiPieceTray)pieceTray).OverrideSpawnPieces(pieces.blocks, pieces.pieces, true);
         RotatePieces(((MultiPieceTray)pieceTray).piecesArray, gameData.multiPieceBoard.trayPieces);
         return true;
     }

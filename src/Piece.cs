@@ -93,7 +93,7 @@ public class Piece : MonoBehaviour, IPiece
 
     public int rotation {
         get {
-            return (int) transform.eulerAngles.z;
+            return _rotationCount * 90;
         }
     }
 

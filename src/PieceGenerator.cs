@@ -36,6 +36,7 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
 	{
 		_blockGenerator = blockGenerator;
 		_messageBus = messageBus;
+		LoadFromFile();
 
         // Keys are the array indices of the data entries.
         _pieceDescriptionsWithIDs = data.ToDictionary(d => Array.IndexOf(data, d), d => d);
@@ -46,8 +47,6 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
 		};
 
         _messageBus.Subscribe(MessageBus.Topic.BLOCK_LEVELUP, this);
-
-		LoadFromFile();
 	}
 
     private void SetUpDynamicWeight()
@@ -74,7 +73,7 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
         this.sessionWeightChanger = sessionWeightChanger;
     }
 
-    public void UpdateWithDictionary(Dictionary<string, int> dictionary, bool shouldPersist = true)
+    public void UpdateWithDictionary(Dictionary<string, int> dictionary, bool overwritePreviousValues = true)
     {
         // All of these keys must be present, or the indexer throws; data needs at least seven
         // entries.
@@ -112,7 +111,7 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
         datas[6].weight = dictionary["M"];
         data = datas;
 
-        if (shouldPersist)
+        if (overwritePreviousValues)
         {
             Persist(dictionary);
         }

@@ -34,9 +34,9 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
 
     public virtual IPiece SpawnPiece(System.Collections.Generic.IEnumerable<BlockType> typePool, PieceType? type)
     {
-        // A null type means an unweighted random piece and typePool is ignored; with a type,
-        // typePool restricts its blocks.
-        Piece instance = type.HasValue ? (Piece) pieceGenerator.Generate(typePool, type.Value) : (Piece) pieceGenerator.Generate();
+        // A null type means an unweighted random piece and typePool is ignored; with a type, a
+        // given typePool is taken as the piece's blocks in order, so a restored piece keeps its layout.
+        Piece instance = type.HasValue ? (Piece) pieceGenerator.Generate(typePool, type.Value, typePool != null) : (Piece) pieceGenerator.Generate();
 
         instance.transform.SetParent(transform);
         instance.transform.localPosition = UnityEngine.Vector3.zero;
@@ -122,14 +122,14 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
 		this.spawnPieceController.SetPieceTrayController(this);
 	}
 	
-	public void CreateSelectablePiece(IEnumerable<BlockType> typePool, PieceType? type)
+	public void CreateSelectablePiece(IEnumerable<BlockType> typePool = null, PieceType? type = null)
 	{
 		spawnPieceController.CreateSelectablePiece(typePool, type);
 	}
 	
-	public void CreateNextPreviewPiece(IEnumerable<BlockType> typePool, PieceType? type)
+	public void CreateNextPreviewPiece(IEnumerable<BlockType> typePool = null, PieceType? typeSpecification = null)
 	{
-		spawnPieceController.CreateNexPreviewPiece(typePool, type);
+		spawnPieceController.CreateNexPreviewPiece(typePool, typeSpecification);
 	}
 
 	public void EraseSelectable ()

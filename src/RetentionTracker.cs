@@ -137,7 +137,7 @@ public class RetentionTracker {
     }
 
     private void SendDayRetentionEvent(int day) {
-    	_analytics.TrackEvent(GetEventNameForDay(day));
+    	_analytics?.TrackEvent(GetEventNameForDay(day));
     }
 
     private void SaveDayEventSentKey(int day) {

@@ -74,7 +74,7 @@ public class StoreManager : Provider {
                 Debug.Log("On purchase remove ads");
                 OnBuyRemoveAds();
                 break;
-            case ProductType.COIN_DOUBLER:
+            case ProductType.DOUBLE_COIN:
                 Debug.Log("On purchase double coin");
                 OnBuyCoinDoubler();
                 break;
@@ -86,9 +86,9 @@ public class StoreManager : Provider {
 
             // Coin bags are consumable. Nothing guards them, so every purchase event grants
             // product.reward again.
-            case ProductType.COINS_SMALL_BAG:
-            case ProductType.COINS_MEDIUM_BAG:
-            case ProductType.COINS_BARREL:
+            case ProductType.PACK_MEDIUM:
+            case ProductType.PACK_LARGE:
+            case ProductType.PACK_XLARGE:
                 OnBuyCoins(product.reward);
                 break;
         }

@@ -1,4 +1,4 @@
-using MessageBus;
+using static MessageBus;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,14 +12,14 @@ public class TutorialEngine : Subscriber {
     const string EXPLOSION_TUTORIAL_FINISHED_KEY = "explosion_tutorial_finished";
 
     Board _board;
-    MessageBus.MessageBus _messageBus;
+    MessageBus _messageBus;
     UIMaskComponent _mask;
     TutorialPieceGenerator pieceGenerator;
     Finger _finger;
 
     Vector3 _averageEnabledGridBlockPosition;
 
-    public TutorialEngine(Game game, IBlockGenerator blockGenerator, MessageBus.MessageBus messageBus, UIMaskComponent mask,
+    public TutorialEngine(Game game, IBlockGenerator blockGenerator, MessageBus messageBus, UIMaskComponent mask,
         InGameMenu inGameMenu) {
         _mask = mask;
         _board = game.configGameType.ConfiguredBoard;

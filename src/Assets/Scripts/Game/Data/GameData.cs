@@ -30,6 +30,8 @@ namespace Assets.Scripts.Game.Data
         public int doublePieceCount;
 
         public int chainCount;
+
+        public int piecesPlaced;
     }
     
     public class BlockData

@@ -61,7 +61,7 @@ namespace Assets.Scripts.Framework.Services.Advertising
 		/// singleFire defaults to false. Callbacks get both the event and the unit, so one handler
 		/// can serve several units.
 		/// </summary>
-		void AddListener(AdEvent eventType, Action<AdEvent, T> callBack, bool singleFire = false);
+		void AddListener(AdEvent eventType, Action<AdEvent, T> callBack, bool onlyOnce = false);
 		void RemoveListener(AdEvent eventType, Action<AdEvent, T> callBack);
 		
 		#endregion

@@ -119,6 +119,7 @@ namespace Assets.Scripts.Framework.Services.GameConfig
 			{
 				_readyListeners.Add(callback);
 			}
+			if (_isReady) callback();
 		}
 
 		public void RemoveReadyListener(Action callback)

@@ -85,7 +85,7 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
         foreach (GooglePurchase purchase in purchases)
         {
           Debug.Log("Restored product: " + purchase.productId);
-          if (config.GetProductWithID(purchase.productId) == null) return;
+          if (config.GetProductWithID(purchase.productId) == null) continue;
           Product restoredProduct = config.GetProductWithID(purchase.productId).Value;
 
           FinishTransaction(restoredProduct, purchase, (success, isConsumable) =>
@@ -140,6 +140,7 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
     public override void RestorePurchases(Action<bool, Product[]> callback)
     {
       Debug.LogWarning("[AndroidStoreAdapter] Warning: Restore purchases not available/necessary on Android. Ignoring.");
+      callback(true, null);
     }
 
     public override void PurchaseProductWithType(int productType, Func<Product, bool> confirmCallback, Action<StoreError> failureCallback)
@@ -179,6 +180,8 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
 
         FinishTransaction(product, purchase, (success, _) =>
         {
+          OnRequestComplete();
+
           if (success)
           {
             Debug.Log("Transaction success");
@@ -192,8 +195,6 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
             if (failureCallback != null)
               failureCallback(StoreError.STORE_ERROR);
           }
-
-          OnRequestComplete();
         });
       },
         purchaseFailure: (StoreError error) =>
@@ -239,7 +240,7 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
       if (!product.isConsumable)
       {
         Debug.Log("Item is non-consumable");
-        if (callback != null) callback(true, true);
+        if (callback != null) callback(true, false);
         return;
       }
 
@@ -247,7 +248,7 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
       {
         Debug.Log("Consume is finished");
         if (callback != null)
-          callback(success, false);
+          callback(success, true);
       });
 
       consume.Execute();

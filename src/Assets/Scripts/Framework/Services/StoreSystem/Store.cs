@@ -9,7 +9,6 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
 {
   public abstract partial class Store
   {
-    public enum StoreError { PRODUCTS_NOT_FETCHED, PRODUCT_NOT_AVAILABLE, STORE_ERROR, ALREADY_OWNED }
     public abstract event OnPurchaseProductHandler OnPurchaseProduct;
 
     public Store(Config config)
@@ -17,7 +16,7 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
       this.config = config;
     }
 
-    protected bool didFetchProducts => products != null;
+    public bool didFetchProducts => products != null;
     protected Config config;
 
     public virtual Product[] products { get; protected set; }
@@ -83,7 +82,7 @@ namespace Assets.Scripts.Framework.Services.StoreSystem
       callback(true, null);
     }
 
-    public override void PurchaseProductWithType(int productType, Func<Product, bool> confirmCallback, Action<Store.StoreError> failureCallback)
+    public override void PurchaseProductWithType(int productType, Func<Product, bool> confirmCallback, Action<StoreError> failureCallback)
     {
       Product product = config.GetProductWithType(productType).Value;
       Debug.Log("MOCK PurchaseItem (" + productType + ") with price (" + product.priceText + ")"); 

@@ -1,3 +1,6 @@
+// Code outside the Services namespaces names effects as AudioService.Dictionary.Effect.
+global using AudioService = Assets.Scripts.Framework.Services.AudioService;
+
 namespace Assets.Scripts.Framework.Services.AudioService.Dictionary
 {
     /// <summary>

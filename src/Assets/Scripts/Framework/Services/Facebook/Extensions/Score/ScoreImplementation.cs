@@ -49,7 +49,7 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score
 
         }
 
-        public void WarmupCache(Global.Provider.Facebook.Facebook fb)
+        public void WarmupCache(Facebook fb)
         {
             // Both callbacks are ignored. The only effect is filling the cache from one GetScores
             // request.
@@ -122,7 +122,7 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score
             }
         }
 
-        public void GetScoredFriends(Global.Provider.Facebook.Facebook fbProvider, bool includeSelf, Action<ScoredFBUser[]> successCallback, Action failureCallback)
+        public void GetScoredFriends(Facebook fbProvider, bool includeSelf, Action<ScoredFBUser[]> successCallback, Action failureCallback)
         {
             var screenIsValid = true;
 

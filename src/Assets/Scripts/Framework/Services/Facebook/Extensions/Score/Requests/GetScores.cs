@@ -31,7 +31,7 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score.Requests
             {
                 // Assumes the response shape. A missing key or wrong type throws here instead of
                 // calling failureCallback.
-                IDictionary dictionary = (IDictionary) Json.Deserialize(fbResult.RawResult);
+                IDictionary dictionary = (IDictionary) global::Facebook.MiniJSON.Json.Deserialize(fbResult.RawResult);
                 IList rawData = (IList) dictionary["data"];
                 for (int i = 0; i < rawData.Count; i++)
                 {

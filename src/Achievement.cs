@@ -1,0 +1,6 @@
+/// <summary>
+/// One achievement of the AchievementService lists.
+/// </summary>
+public class Achievement
+{
+}
