@@ -18,7 +18,7 @@ namespace Player
 	{
 		/// <summary>Frames run after each command; a drop also waits (up to MaxSettleFrames) until the next piece can be taken
 		/// or a menu comes up.</summary>
-		public int SettleFrames = 10;
+		public int SettleFrames = 30;
 		public int MaxSettleFrames = 300;
 		/// <summary>Set before Start to play offline in this mode (the Initial scene's OfflineGameMode and OfflineMode).</summary>
 		public Configuration.Mode? OfflineMode;
@@ -87,6 +87,7 @@ namespace Player
 			}
 			catch (PlayerError e) { Console.WriteLine("error: " + e.Message); }
 			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine("error: bad arguments for '" + args[0] + "' (type help)"); }
+			catch (Exception e) { Console.WriteLine("[Exception] " + e); }
 			if (StandIn.QuitRequested && !HasQuit) { Console.WriteLine("the application quit"); HasQuit = true; }
 		}
 
@@ -145,7 +146,7 @@ namespace Player
 			var top = TopMenu();
 			var button = usable.FirstOrDefault(b => top != null && Under(b.transform, top.transform))
 				?? usable.FirstOrDefault(b => b.GetComponentInParent<Menu>() == null);
-			if (button == null) throw new PlayerError("button '" + name + "' is behind the " + top.type + " menu");
+			if (button == null) throw new PlayerError("button '" + name + "' is behind the " + (top == null ? "top" : top.type.ToString()) + " menu");
 			button.onClick.Invoke();
 		}
 
@@ -309,7 +310,7 @@ namespace Player
 			}
 			var rest = texts.Where(t => top == null || !Under(t.transform, top.transform)).Select(t => Label(t) + ": " + t.text.Replace("\n", " / ")).ToList();
 			if (rest.Count > 0) s.AppendLine("also visible: " + string.Join(" | ", rest));
-			var other = buttons.Where(b => top == null || !Under(b.transform, top.transform)).Select(b => b.name).ToList();
+			var other = buttons.Where(b => top == null || b.GetComponentInParent<Menu>() == null).Select(b => b.name).ToList();
 			if (other.Count > 0) s.AppendLine("other buttons: " + string.Join(" ", other));
 			if (LoadingCircle.isVisible) s.AppendLine("loading circle shown");
 			var board = ActiveBoard();
@@ -339,17 +340,17 @@ namespace Player
 			try
 			{
 				IPiece current = tray.CurrentPiece, next = tray.PreviewPiece;
-				return PieceText(current) + (next != null && next != current ? "  next: " + PieceText(next) : "");
+				return PieceText(current) + (next != null && next != current ? "  next: " + PieceText(next, false) : "");
 			}
 			catch (NullReferenceException) { return "-"; }
 		}
 
-		static string PieceText(IPiece piece)
+		static string PieceText(IPiece piece, bool takeable = true)
 		{
 			if (piece == null || (piece is UnityEngine.Object o && o == null)) return "-";
 			var text = "[" + string.Join(" ", piece.blocks.Select(b => (int)b.type)) + "]";
 			if (piece.blocks.Count > 1) text += " rot " + piece.rotation;
-			return Pickable(piece) ? text : text + " (moving)";
+			return !takeable || Pickable(piece) ? text : text + " (moving)";
 		}
 
 		public const string Help =

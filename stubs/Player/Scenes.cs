@@ -59,6 +59,7 @@ namespace Player
 			main.menuManager = menuManager;
 
 			var root = Menu<global::MainMenu>(canvas, MenuType.MainMenu, false, null, active: true);
+			StandIn.SetField(menuManager, "_rootMenu", root);
 			Wire(root, "PlayButton", root.OnPlay);
 			Wire(root, "SettingsButton", root.OnSettings);
 			Wire(root, "StoreButton", root.OnStore);
@@ -137,6 +138,7 @@ namespace Player
 			gameRoot.AddComponent<DataTracker>();
 			var configGameType = Root("ConfigGameType").AddComponent<ConfigGameType>();
 			var inGame = Menu<InGameMenu>(canvas, MenuType.InGame, false, input, active: true);
+			StandIn.SetField(menuManager, "_rootMenu", inGame);
 			var mask = Child("Mask", canvas.gameObject, true);
 			mask.SetActive(false);
 			var maskComponent = mask.AddComponent<UIMaskComponent>();
@@ -186,11 +188,11 @@ namespace Player
 			StandIn.SetField(tutorial, "Finger", FingerPrefab);
 			StandIn.SetField(tutorial, "maskComponent", maskComponent);
 			StandIn.SetField(tutorial, "tutPieces", new List<tutorialPieces> {
-				new tutorialPieces { blockTypes = new[] { BlockType.ONE, BlockType.ONE }, pieceTypes = PieceType.DOUBLE },
 				new tutorialPieces { blockTypes = new[] { BlockType.ONE }, pieceTypes = PieceType.SINGLE },
-				new tutorialPieces { blockTypes = new[] { BlockType.TWO }, pieceTypes = PieceType.SINGLE } });
+				new tutorialPieces { blockTypes = new[] { BlockType.ONE }, pieceTypes = PieceType.SINGLE },
+				new tutorialPieces { blockTypes = new[] { BlockType.ONE, BlockType.TWO }, pieceTypes = PieceType.DOUBLE } });
 			StandIn.SetField(tutorial, "Steps", new[] {
-				TutStep(new Vector2(1, 2), new Vector2(2, 2)), TutStep(new Vector2(3, 2)), TutStep(new Vector2(3, 1)) });
+				TutStep(new Vector2(1, 2)), TutStep(new Vector2(2, 2)), TutStep(new Vector2(3, 2), new Vector2(4, 2)) });
 
 			var pause = Menu<PauseMenu>(canvas, MenuType.Pause, true, input, LocalizationKeys.PAUSED);
 			pause.soundSprites = OnOff();
@@ -316,7 +318,7 @@ namespace Player
 
 		static TutSteps TutStep(params Vector2[] cells)
 		{
-			var c = cells[cells.Length - 1];
+			var c = cells[0];
 			var place = GridSystem.Grid.GetPositionForGridIndex((int)c.x, (int)c.y, -2.5f * CubeSize - 2 * Spacing, 2.5f * CubeSize + 2 * Spacing, CubeSize, Spacing);
 			return new TutSteps { isRotating = false, PositionPlace = place, GridPosition = cells };
 		}
@@ -386,7 +388,7 @@ namespace Player
 				| System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
 			for (var t = type; t != null && t.Assembly != typeof(MonoBehaviour).Assembly; t = t.BaseType)
 				foreach (var f in t.GetFields(flags))
-					if (!f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))) yield return f;
+					if (!f.IsInitOnly && (f.Attributes & System.Reflection.FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))) yield return f;
 		}
 
 		/// <summary>Where a menu's parts go: an expanding menu's content, a popup's inner panel, else the object itself.</summary>

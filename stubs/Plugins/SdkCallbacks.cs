@@ -25,9 +25,12 @@ internal class SdkCallbacks : MonoBehaviour
     private void Update()
     {
         _frame++;
-        var due = _pending.FindAll(p => p.Key <= _frame);
-        _pending.RemoveAll(p => p.Key <= _frame);
-        foreach (var p in due)
-            p.Value();
+        // One at a time, so an answer that throws does not drop the others (each is its own message in Unity).
+        KeyValuePair<int, Action> due;
+        while ((due = _pending.Find(p => p.Key <= _frame)).Value != null)
+        {
+            _pending.Remove(due);
+            due.Value();
+        }
     }
 }

@@ -171,7 +171,15 @@ namespace UnityEngine
         {
             mb.m_Awoken = true;
             Call(mb, "Awake");
-            if (mb.IsAlive && mb.m_Enabled && mb.m_GameObject.Live) Call(mb, "OnEnable");
+            if (mb.IsAlive && mb.m_Enabled && mb.m_GameObject.Live) SetEnabledState(mb, true);
+        }
+
+        /// <summary>Delivers OnEnable/OnDisable once per change (m_EnableSent tracks what the behaviour was last told).</summary>
+        static void SetEnabledState(MonoBehaviour mb, bool on)
+        {
+            if (mb.m_EnableSent == on) return;
+            mb.m_EnableSent = on;
+            Call(mb, on ? "OnEnable" : "OnDisable");
         }
 
         static List<GameObject> ChangedSubtree(GameObject go)
@@ -190,11 +198,11 @@ namespace UnityEngine
                     if (nowActive)
                     {
                         if (!g.Live) break;
-                        if (!mb.m_Awoken) Awake(mb); else if (mb.m_Enabled) Call(mb, "OnEnable");
+                        if (!mb.m_Awoken) Awake(mb); else if (mb.m_Enabled) SetEnabledState(mb, true);
                     }
                     else
                     {
-                        if (mb.m_Awoken && mb.m_Enabled) Call(mb, "OnDisable");
+                        SetEnabledState(mb, false);
                         StopCoroutines(mb, x => true);
                     }
                 }
@@ -202,7 +210,7 @@ namespace UnityEngine
 
         internal static void EnabledChanged(Behaviour b)
         {
-            if (b is MonoBehaviour mb && mb.m_Awoken && mb.IsAlive && mb.m_GameObject.Live) Call(mb, mb.m_Enabled ? "OnEnable" : "OnDisable");
+            if (b is MonoBehaviour mb && mb.m_Awoken && mb.IsAlive && mb.m_GameObject.Live) SetEnabledState(mb, mb.m_Enabled);
         }
 
         internal static void ParentChanged(GameObject go, bool wasLive)
@@ -241,7 +249,7 @@ namespace UnityEngine
             {
                 var all = go.SelfAndDescendants(true).ToList();
                 foreach (var g in all)
-                    if (g.Live) foreach (var c in g.m_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed && mb.m_Awoken && mb.m_Enabled) Call(mb, "OnDisable");
+                    foreach (var c in g.m_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed) SetEnabledState(mb, false);
                 foreach (var g in all)
                     foreach (var c in g.m_Components.ToArray()) if (c is MonoBehaviour mb && !mb.m_Destroyed && mb.m_Awoken) Call(mb, "OnDestroy");
                 if (go.m_Destroyed) return;
@@ -258,7 +266,7 @@ namespace UnityEngine
                 if (c is Transform) { Debug.LogError("Can't destroy Transform component of '" + c.name + "'."); return; }
                 if (c is MonoBehaviour mb && mb.m_Awoken && c.IsAlive)
                 {
-                    if (mb.m_Enabled && mb.m_GameObject.Live) Call(mb, "OnDisable");
+                    SetEnabledState(mb, false);
                     Call(mb, "OnDestroy");
                 }
                 c.m_Destroyed = true;

@@ -70,6 +70,7 @@ namespace UnityEngine
 
         internal static object Answer(string className, string method, Type type, object[] args)
         {
+            if (StandIn.JavaCalls.TryGetValue(className + "." + method, out var plugin)) return plugin(args);
             switch (method)
             {
                 case "currentActivity": return new AndroidJavaObject("android.app.Activity");

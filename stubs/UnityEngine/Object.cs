@@ -240,7 +240,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        [NonSerialized] internal bool m_Awoken, m_Started;
+        [NonSerialized] internal bool m_Awoken, m_Started, m_EnableSent;
         public bool useGUILayout { get; set; }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }

@@ -120,6 +120,7 @@ public static class MoPub
     public static void initializeRewardedVideo()
     {
         _rewardedInitialized = true;
+        UnityEngine.StandIn.JavaCalls["com.mopub.common.MoPub.hasRewardedVideo"] = args => hasRewardedVideo((string)args[0]);
     }
 
     public static void requestRewardedVideo(string adUnitId, List<MoPubMediationSetting> mediationSettings = null)
