@@ -3,8 +3,8 @@ using System.Text;
 
 /// <summary>
 /// Reads back a file written by EncryptedLocalWriter with the same key and IV, one decrypted line
-/// per ReadLine and null at the end. The constructor throws when the file is missing. Close may
-/// be called more than once.
+/// per ReadLine and null at the end. A missing file reads as empty, so its signature does not
+/// match and the caller treats it as invalid. Close may be called more than once.
 /// </summary>
 public class EncryptedLocalReader
 {
@@ -14,7 +14,7 @@ public class EncryptedLocalReader
     public EncryptedLocalReader(string path, string key, byte[] iv)
     {
         _crypter = new Crypter(EncryptedLocalWriter.ToHex(key), iv);
-        _reader = new StreamReader(path, Encoding.UTF8);
+        _reader = File.Exists(path) ? new StreamReader(path, Encoding.UTF8) : new StreamReader(new MemoryStream());
     }
 
     public string ReadLine()
