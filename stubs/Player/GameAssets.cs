@@ -56,8 +56,6 @@ namespace Player
 			SaveManagerPrefab.AddComponent<SaveManager>();
 			ParsePrefab = Prefab("ParseInitializer");
 			ParsePrefab.AddComponent<ParseManager>();
-			var parseInit = typeof(ParseManager).Assembly.GetType("Parse.ParseInitializeBehaviour");
-			if (parseInit != null) ParsePrefab.AddComponent(parseInit);
 
 			MaskRendererPrefab = Prefab("UIMaskRenderer");
 			var maskRenderer = MaskRendererPrefab.AddComponent<UIMaskRenderer>();

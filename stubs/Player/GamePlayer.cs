@@ -119,12 +119,14 @@ namespace Player
 			if (_fingerDown || board == null || (menus != null && menus.activeMenu != menus.rootMenu)) return true;
 			try
 			{
-				var pieces = board.pieceTray is MultiPieceTray multi ? multi.piecesArray.Where(p => p != null).Cast<IPiece>().ToList()
-					: new List<IPiece> { board.pieceTray.CurrentPiece }.Where(p => p != null).ToList();
+				var pieces = (board.pieceTray is MultiPieceTray multi ? multi.piecesArray.Cast<IPiece>() : new[] { board.pieceTray.CurrentPiece })
+					.Where(p => !Gone(p)).ToList();
 				return pieces.Count > 0 && pieces.All(Pickable);
 			}
 			catch (NullReferenceException) { return false; }
 		}
+
+		static bool Gone(IPiece piece) { return piece == null || (piece is UnityEngine.Object o && o == null); }
 
 		static bool Pickable(IPiece piece)
 		{
@@ -265,7 +267,7 @@ namespace Player
 				piece = slot >= 0 && slot < multi.piecesArray.Length ? multi.piecesArray[slot] : null;
 			}
 			else piece = board.pieceTray.CurrentPiece;
-			if (piece == null) throw new PlayerError("no piece in the tray");
+			if (Gone(piece)) throw new PlayerError("no piece in the tray");
 			return piece;
 		}
 
@@ -340,14 +342,14 @@ namespace Player
 			try
 			{
 				IPiece current = tray.CurrentPiece, next = tray.PreviewPiece;
-				return PieceText(current) + (next != null && next != current ? "  next: " + PieceText(next, false) : "");
+				return PieceText(current) + (!Gone(next) && next != current ? "  next: " + PieceText(next, false) : "");
 			}
 			catch (NullReferenceException) { return "-"; }
 		}
 
 		static string PieceText(IPiece piece, bool takeable = true)
 		{
-			if (piece == null || (piece is UnityEngine.Object o && o == null)) return "-";
+			if (Gone(piece)) return "-";
 			var text = "[" + string.Join(" ", piece.blocks.Select(b => (int)b.type)) + "]";
 			if (piece.blocks.Count > 1) text += " rot " + piece.rotation;
 			return !takeable || Pickable(piece) ? text : text + " (moving)";
