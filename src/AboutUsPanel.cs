@@ -12,10 +12,11 @@ public class AboutUsPanel : Menu {
     private float PosY;
 
     /// <summary>
-    /// Resets the scroll. onComplete is not called here.
+    /// Resets the scroll.
     /// </summary>
     internal override void Present(Action onComplete) {
         PosY = 0;
+        onComplete();
     }
 
     private void Start() {

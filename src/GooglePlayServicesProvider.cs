@@ -70,7 +70,7 @@ public class GooglePlayServicesProvider : GameServiceProvider
 	{
 		if (isAuthenticated)
 		{
-			int currHighScore = (int) ServiceLocator.GetHighScore().GetHighScore();
+			long currHighScore = ServiceLocator.GetHighScore().GetHighScore();
 			this.PostScore(currHighScore);
 
 			PlayGamesPlatform.Instance.LoadScores(_leaderboardID, LeaderboardStart.PlayerCentered, 1, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, (LeaderboardScoreData data) =>

@@ -20,10 +20,13 @@ public class PauseFixer : MonoBehaviour
     {
         isInitialized = true;
         DontDestroyOnLoad(gameObject);
+        ServiceLocator.GetAdvertising().AddListener(AdEvent.INTERSTITIAL_DISMISSED, HandleInterstitialEvent);
     }
 
     void OnDestroy()
     {
+        ServiceLocator.GetAdvertising().RemoveListener(AdEvent.INTERSTITIAL_SHOWN, HandleInterstitialEvent);
+        ServiceLocator.GetAdvertising().RemoveListener(AdEvent.INTERSTITIAL_DISMISSED, HandleInterstitialEvent);
     }
 
     void OnApplicationPause(bool isPaused)

@@ -307,7 +307,7 @@ namespace Player
 				for (var m = top; m != null; m = m.presentingMenu) stack.Insert(0, m.type.ToString());
 				s.AppendLine("menu: " + string.Join(" > ", stack));
 				foreach (var t in texts.Where(t => Under(t.transform, top.transform))) s.AppendLine("  " + Label(t) + ": " + t.text.Replace("\n", " / "));
-				var own = buttons.Where(b => Under(b.transform, top.transform)).Select(b => b.name + (b.IsInteractable() ? "" : "(off)"));
+				var own = buttons.Where(b => Under(b.transform, top.transform)).Select(b => b.name + Icon(b) + (b.IsInteractable() ? "" : "(off)"));
 				s.AppendLine("  buttons: " + string.Join(" ", own));
 			}
 			var rest = texts.Where(t => top == null || !Under(t.transform, top.transform)).Select(t => Label(t) + ": " + t.text.Replace("\n", " / ")).ToList();
@@ -326,6 +326,13 @@ namespace Player
 				s.AppendLine("tray: " + Tray(board.pieceTray));
 			}
 			return s.ToString();
+		}
+
+		/// <summary>A toggle button's icon (its first child's named sprite) as [on] or [off]; other buttons show nothing.</summary>
+		static string Icon(Button b)
+		{
+			var image = b.transform.childCount > 0 ? b.transform.GetChild(0).GetComponent<Image>() : null;
+			return image != null && image.sprite != null && !string.IsNullOrEmpty(image.sprite.name) ? "[" + image.sprite.name + "]" : "";
 		}
 
 		static string CellChar(GridSystem.GridBlock cell)

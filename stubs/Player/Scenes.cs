@@ -331,7 +331,13 @@ namespace Player
 			return animator;
 		}
 
-		static ToggleSprites OnOff() { return new ToggleSprites { onSprite = Blank, offSprite = Blank }; }
+		static ToggleSprites OnOff()
+		{
+			Sprite on = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2), off = UnityEngine.Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2);
+			on.name = "on";
+			off.name = "off";
+			return new ToggleSprites { onSprite = on, offSprite = off };
+		}
 
 		// ---------------------------------------------------------------- UI: menus, generic fields and buttons
 

@@ -542,6 +542,7 @@ namespace UnityEngine
         {
             if (InFrame) throw new InvalidOperationException("StandIn.Frame called from inside a frame");
             InFrame = true;
+            if (WWW.s_Pending > 0) System.Threading.Thread.Sleep((int)(StandIn.FrameTime * 1000));
             try
             {
                 Time.Advance(StandIn.FrameTime);

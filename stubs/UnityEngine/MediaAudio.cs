@@ -1,4 +1,5 @@
-// Stand-in for Unity's audio (AudioClip, AudioSource): nothing sounds; what would be heard is recorded in AudioSource.played.
+// Stand-in for Unity's audio (AudioClip, AudioSource): nothing sounds; what would be heard is recorded in AudioSource.played
+// and printed ("sound: <clip>"), as the player prints the screen.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -18,12 +19,18 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip clip)
         {
-            if (clip != null && audible) played.Add(clip);
+            if (clip != null && audible) Record(clip);
         }
 
         public void Play()
         {
-            if (clip != null && audible) played.Add(clip);
+            if (clip != null && audible) Record(clip);
+        }
+
+        void Record(AudioClip clip)
+        {
+            played.Add(clip);
+            System.Console.WriteLine("sound: " + clip.name);
         }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for Unity's WWW: a real HTTP GET/POST (System.Net.Http) in the background, file:// read from disk; `yield return www` waits for it.
+// While a request runs, frames take their real time (see Engine.Frame), so the game's time-outs are real seconds.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -10,6 +11,7 @@ namespace UnityEngine
     {
         static readonly HttpClient _client = new HttpClient();
 
+        internal static int s_Pending;
         volatile bool _isDone;
         byte[] _bytes = new byte[0];
         Texture2D _texture;
@@ -37,6 +39,7 @@ namespace UnityEngine
         public WWW(string url, byte[] postData)
         {
             this.url = url;
+            System.Threading.Interlocked.Increment(ref s_Pending);
             Task.Run(() => Fetch(postData));
         }
 
@@ -67,6 +70,7 @@ namespace UnityEngine
                 error = e.InnerException != null ? e.InnerException.Message : e.Message;
             }
             _isDone = true;
+            System.Threading.Interlocked.Decrement(ref s_Pending);
         }
 
         public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }

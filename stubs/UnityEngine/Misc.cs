@@ -120,6 +120,6 @@ namespace UnityEngine.CrashLog
 {
     public static class CrashReporting
     {
-        public static void Init(string cloudProjectId, string appVersion = "", string userId = "") { }
+        public static void Init(string cloudProjectId, string appVersion = "", string userId = "") { Debug.Log("[CrashReporting] Init " + cloudProjectId + " " + appVersion + ", user " + userId); }
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for the AppLovin Unity plug-in: a rewarded interstitial loads a few frames after it is asked
 // for, shows, rewards and closes by itself; events reach the listener object named by SetUnityAdListener
 // through SendMessage("onAppLovinEventReceived"), as the SDK sends them. Shown ads and tracked events are kept.
+// With "rewarded" in the env var AD_NO_FILL there is no ad to fill: loads answer LOADFAILED.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,8 +36,8 @@ public static class AppLovin
     {
         SdkCallbacks.After(LOAD_FRAMES, () =>
         {
-            _rewardedLoaded = true;
-            Send("LOADEDREWARDED");
+            _rewardedLoaded = !MoPub.NoFill("rewarded");
+            Send(_rewardedLoaded ? "LOADEDREWARDED" : "LOADFAILED");
         });
     }
 

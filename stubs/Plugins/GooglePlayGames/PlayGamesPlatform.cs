@@ -1,5 +1,5 @@
 // Stands in for Google Play Games for Unity (PlayGamesPlatform, its local user, scores and achievements):
-// Authenticate signs a local player in; leaderboard scores (the best per board) and achievement progress
+// Authenticate signs a local player in; leaderboard scores (the best per board; each report is logged) and achievement progress
 // are kept in memory; the "UIs" print them. Answers arrive on the next frame, as the plug-in's do.
 using System;
 using System.Collections.Generic;
@@ -51,6 +51,7 @@ namespace GooglePlayGames
             bool ok = _localUser.authenticated;
             if (ok && (!_scores.ContainsKey(board) || _scores[board].value < score))
                 _scores[board] = new PlayGamesScore { leaderboardID = board, value = score, userID = _localUser.id, date = DateTime.Now };
+            Debug.Log("[PlayGames] Score " + score + " reported to " + board + (ok ? "" : " refused: not signed in"));
             Answer(callback, ok);
         }
 

@@ -1,6 +1,8 @@
 // Stands in for the MoPub Unity SDK (MoPub, MoPubManager events): banners, interstitials and rewarded
 // videos load a few frames after they are requested, show, close by themselves a few frames later and
 // report a rewarded view through the SDK's own events. What was shown is kept in MoPub.Shown.
+// The env var AD_NO_FILL names the kinds that have no ad to fill ("banner", "interstitial", "rewarded"):
+// their loads fail, as they do when the network has no ad.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -76,7 +78,7 @@ public static class MoPub
         {
             if (banner != _bannerCount || _bannerId == null)
                 return;
-            if (string.IsNullOrEmpty(adUnitId))
+            if (string.IsNullOrEmpty(adUnitId) || NoFill("banner"))
                 MoPubManager.BannerFailed();
             else
                 MoPubManager.BannerLoaded(50f);
@@ -87,6 +89,8 @@ public static class MoPub
     {
         if (shouldShow && _bannerId != null)
             Record("banner:" + _bannerId);
+        else if (!shouldShow && _bannerId != null)
+            Debug.Log("[MoPub] Hiding banner:" + _bannerId);
     }
 
     public static void destroyBanner()
@@ -98,7 +102,7 @@ public static class MoPub
     {
         SdkCallbacks.After(LOAD_FRAMES, () =>
         {
-            if (string.IsNullOrEmpty(adUnitId))
+            if (string.IsNullOrEmpty(adUnitId) || NoFill("interstitial"))
                 MoPubManager.InterstitialFailed(adUnitId);
             else
             {
@@ -127,7 +131,7 @@ public static class MoPub
     {
         SdkCallbacks.After(LOAD_FRAMES, () =>
         {
-            if (!_rewardedInitialized || string.IsNullOrEmpty(adUnitId))
+            if (!_rewardedInitialized || string.IsNullOrEmpty(adUnitId) || NoFill("rewarded"))
                 MoPubManager.RewardedFailed(adUnitId);
             else
             {
@@ -157,6 +161,11 @@ public static class MoPub
             MoPubManager.RewardedReward(new MoPubManager.RewardedVideoData { adUnitId = adUnitId, currencyType = "reward", amount = 1f });
             MoPubManager.RewardedClosed(adUnitId);
         });
+    }
+
+    internal static bool NoFill(string kind)
+    {
+        return (Environment.GetEnvironmentVariable("AD_NO_FILL") ?? "").Contains(kind);
     }
 
     private static void Record(string ad)

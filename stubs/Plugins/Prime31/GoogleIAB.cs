@@ -1,6 +1,7 @@
 // Stands in for Prime31's Google in-app billing plug-in (GoogleIAB, GoogleIABManager, GooglePurchase,
 // GoogleSkuInfo): billing is supported, the inventory prices the SKUs asked from a local table, and a
 // purchase is not paid: it fails as Google billing reports a cancelled purchase. Answers come on the next frame.
+// Setting BILLING_UNAVAILABLE (any value) makes it a device without Google Play billing: init reports billing not supported.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -58,6 +59,7 @@ namespace Prime31
         }
 
         internal static void BillingSupported() { Raise(() => billingSupportedEvent?.Invoke()); }
+        internal static void BillingNotSupported(string e) { Raise(() => billingNotSupportedEvent?.Invoke(e)); }
         internal static void InventoryQueried(List<GooglePurchase> p, List<GoogleSkuInfo> s) { Raise(() => queryInventorySucceededEvent?.Invoke(p, s)); }
         internal static void PurchaseSucceeded(GooglePurchase p) { Raise(() => purchaseSucceededEvent?.Invoke(p)); }
         internal static void PurchaseFailed(string e, int code) { Raise(() => purchaseFailedEvent?.Invoke(e, code)); }
@@ -76,7 +78,10 @@ namespace Prime31
         public static void init(string publicKey)
         {
             Debug.Log("[GoogleIAB] init");
-            GoogleIABManager.BillingSupported();
+            if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BILLING_UNAVAILABLE")))
+                GoogleIABManager.BillingNotSupported("Billing service unavailable on device. (response: 3:Billing Unavailable)");
+            else
+                GoogleIABManager.BillingSupported();
         }
 
         public static void unbindService()

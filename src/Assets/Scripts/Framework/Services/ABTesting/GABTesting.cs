@@ -396,7 +396,7 @@ namespace Assets.Scripts.Framework.Services.ABTesting
 				GABTest unwrappedTest = test.Value;
 				Debug.Log ("[ABTest] Has persisted test: " + unwrappedTest);
 				//Load and show active test
-				if (unwrappedTest.isActive)
+				if (unwrappedTest.isActive && unwrappedTest.Validate(variantValidator))
 				{
 					Debug.Log ("[ABTest] Test is active");
 					activeTest = unwrappedTest;

@@ -58,7 +58,7 @@ namespace Assets.Scripts.Framework.Services.Advertising
 		
 		void ResetListeners();
 		/// <summary>
-		/// singleFire defaults to false. Callbacks get both the event and the unit, so one handler
+		/// onlyOnce defaults to false. Callbacks get both the event and the unit, so one handler
 		/// can serve several units.
 		/// </summary>
 		void AddListener(AdEvent eventType, Action<AdEvent, T> callBack, bool onlyOnce = false);
