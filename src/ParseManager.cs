@@ -46,7 +46,7 @@ public class ParseManager : MonoBehaviour, Provider {
 	public int coinMultiplier {
 		get;
 		private set;
-	}
+	} = 2;
 
 	public bool showInterstitialAfterHomeClick {
 		get;

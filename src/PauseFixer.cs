@@ -20,6 +20,7 @@ public class PauseFixer : MonoBehaviour
     {
         isInitialized = true;
         DontDestroyOnLoad(gameObject);
+        ServiceLocator.GetAdvertising().AddListener(AdEvent.INTERSTITIAL_SHOWN, HandleInterstitialEvent);
         ServiceLocator.GetAdvertising().AddListener(AdEvent.INTERSTITIAL_DISMISSED, HandleInterstitialEvent);
     }
 

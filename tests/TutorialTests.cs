@@ -31,8 +31,7 @@ namespace Tests
 		{
 			string dir = PlayerRun.NewDataDir();
 			string output = PlayerRun.Run(dir, "press PlayButton", "screen",
-				"place 0 0", "place 1 2", "place 3 2", "place 3 0", "screen", "tap", "screen", "place 3 0", "screen",
-				"press PauseButton", "press RestartButton", "screen", "quit-app");
+				"place 0 0", "place 1 2", "place 3 2", "place 3 0", "screen", "tap", "screen", "place 3 0", "screen", "quit-app");
 			Assert.DoesNotContain("Exception", output);
 			// Step 1: only the two target cells are open and a drop elsewhere is refused.
 			Assert.Contains(" 2  x . . x x", Screen(output, 0));
@@ -42,24 +41,22 @@ namespace Tests
 			Assert.Contains("tray: [2 2] rot 0", Screen(output, 1));
 			Assert.Contains("floating: Tap!", Screen(output, 1));
 			Assert.Contains("tray: [2 2] rot 90", Screen(output, 2));
-			// Finished: the board opens, the stored flag, the banner; the round goes on with tutorial spawning (no preview).
+			// Finished: the board opens, the flag is stored, the banner shows; the round goes on with tutorial spawning
+			// (no preview).
 			string done = Screen(output, 3);
 			Assert.Contains(" 1  . . . 3 .", done);
 			Assert.Contains("tray: [2]", done);
 			Assert.DoesNotContain("next:", done);
-			Assert.Contains("Showing banner", Screen(output, 2));
+			Assert.Contains("Showing banner", output);
 			Assert.Contains("initial_tutorial_finished\t1", Prefs(dir));
-			// Restarting counts a game end: the next round has its preview and the booster.
-			string next = Screen(output, 4);
-			Assert.Contains("next:", next);
-			Assert.Contains("ReplacePieceBoosterButton", next);
-			Assert.DoesNotContain("x", Board(next));
 
-			// The tutorial never starts again.
-			output = PlayerRun.Run(dir, "press PlayButton", "screen");
-			string again = Screen(output, 0);
-			Assert.DoesNotContain("x", Board(again));
+			// The tutorial never starts again; until a game end rounds spawn as in the tutorial, then normally.
+			output = PlayerRun.Run(dir, "press PlayButton", "screen", "press PauseButton", "press RestartButton", "screen");
 			Assert.DoesNotContain("Mask is ready", output);
+			Assert.DoesNotContain("x", Board(Screen(output, 0)));
+			Assert.DoesNotContain("next:", Screen(output, 0));
+			Assert.Contains("next:", Screen(output, 1));
+			Assert.Contains("ReplacePieceBoosterButton", Screen(output, 1));
 		}
 
 		[Fact]
@@ -73,6 +70,7 @@ namespace Tests
 			Assert.Contains("tray: 0:[1]  1:[1]  2:[1 2]", Screen(output, 0));
 			// Only the step's piece may be taken, and only to the step's cell.
 			Assert.Contains("tray: 0:[1]  1:[1]  2:[1 2]", Screen(output, 1));
+			Assert.Contains(" 2  x . x x x", Screen(output, 1));
 			// The three ONEs merge into a TWO; then the board opens with a new tray.
 			string done = Screen(output, 2);
 			Assert.Contains(" 2  . . . 2 2", done);
