@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Assets.Script.Framework.Services.Finance.Transaction;
 using Assets.Scripts.Framework.Services;
@@ -103,8 +102,8 @@ namespace Tests
 		[Fact]
 		public void TheLedgerSumsValidTransactionsAndIsWipedWhenTampered()
 		{
-			var files = new[] { "FILE", "SIGN" }.Select(f => (string)typeof(Persistence).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToArray();
-			var saved = files.Select(f => File.Exists(f) ? File.ReadAllBytes(f) : null).ToArray();
+			var files = InProcessGame.LedgerFiles;
+			var saved = InProcessGame.SaveLedger();
 			try
 			{
 				TRXFacade.RemoveAllTransactions();
@@ -126,18 +125,14 @@ namespace Tests
 				File.WriteAllText(files[0], "not a ledger");
 				Assert.Equal(0, TRXFacade.GetBalance());
 			}
-			finally
-			{
-				for (int i = 0; i < 2; i++) if (saved[i] != null) File.WriteAllBytes(files[i], saved[i]); else File.Delete(files[i]);
-			}
+			finally { InProcessGame.RestoreLedger(saved); }
 		}
 
 		[Fact]
 		public void LevelThresholdsFollowLevelBaseExperienceAndMultiplier()
 		{
-			try
+			using (new InProcessGame())
 			{
-				InProcessGame.Start(PlayerRun.NewDataDir());
 				var levels = MergedServiceProvider.GetService<LevelManager>();
 				// Level n needs 100·(n-1) + 1.2·((n-1)·n/2)²: 101, 211, 343.
 				levels.RewardExperience(100);
@@ -152,7 +147,6 @@ namespace Tests
 				// The unclaimed level-up still counts from level 1: three levels' coins are due.
 				Assert.Equal(1, levels.pendingLevelUp.previousLevel);
 			}
-			finally { InProcessGame.End(); }
 		}
 	}
 }

@@ -6,7 +6,10 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Assets.Scripts.Framework.Services;
 using Assets.Scripts.Framework.Services.ABTesting;
+using Assets.Scripts.Framework.Services.Facebook.Extensions.Score;
+using GooglePlayGames.BasicApi;
 using Assets.Scripts.Framework.Services.Analytics;
 using Assets.Scripts.Framework.Util;
 using Newtonsoft.Json.Linq;
@@ -137,6 +140,45 @@ namespace Tests
 			output = PlayerRun.Run(dir, "press PlayButton", "screen", "quit");
 			Assert.Contains("highScoreText: 3", output);
 			Assert.Contains("[PlayGames] Score 3 reported to", output);
+		}
+
+		[Fact]
+		public void TheHighScoreOnlyRisesAndGoesToPlayGamesAndToFacebookOnceLoggedIn()
+		{
+			var ledger = InProcessGame.SaveLedger();
+			var player = InProcessGame.Start(Prefs("s\thighscore\t3000000000"));
+			try
+			{
+				long playGamesScore = -1, facebookScore = -1;
+				Action loadPlayGamesScore = () => GooglePlayGames.PlayGamesPlatform.Instance.LoadScores("YOUR_LEADERBOARD_ID",
+					LeaderboardStart.PlayerCentered, 1, LeaderboardCollection.Public, LeaderboardTimeSpan.AllTime, data => playGamesScore = data.PlayerScore.value);
+				loadPlayGamesScore();
+				player.Frames(2);
+				Assert.Equal(3000000000L, playGamesScore);               // posted whole when Play Games signed in
+
+				bool loggedIn = false;
+				ServiceLocator.GetFacebook().Login(() => loggedIn = true, still => { });
+				player.Frames(30);
+				Assert.True(loggedIn);
+				var highScore = ServiceLocator.GetHighScore();
+				highScore.NewScore(20);
+				highScore.NewScore(3000000005L);
+				player.Frames(10);
+				highScore.NewScore(3000000001L);
+				player.Frames(10);
+				Assert.Equal(3000000005L, highScore.GetHighScore());
+				ServiceLocator.GetFacebook().GetMyScore(score => facebookScore = score, () => { });
+				loadPlayGamesScore();
+				player.Frames(2);
+				Assert.Equal(3000000005L, facebookScore);
+				Assert.Equal(3000000005L, playGamesScore);
+			}
+			finally
+			{
+				Facebook.Unity.FB.LogOut();
+				InProcessGame.End();
+				InProcessGame.RestoreLedger(ledger);
+			}
 		}
 
 		[Fact]

@@ -4,34 +4,85 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Assets.Script.Framework.Services.Finance.Transaction;
 using Assets.Scripts.Framework.Services;
+using Assets.Scripts.Framework.Services.StoreSystem;
 using Player;
+using UnityEngine;
 using Prime31;
 using Xunit;
 
 namespace Tests
 {
 	/// <summary>
-	/// The game run in this test process (for what only a test's own call can do, such as a paid purchase). Start
-	/// clears the game's registries first and End clears them again, so they are left as found; a restart is another
-	/// Start on the same folder (the billing stand-in's owned purchases, like Google's, stay).
+	/// The game run in this test process, for what only a test's own call can do (a paid purchase). The game's
+	/// registries are cleared before and after, the coin ledger (its path is fixed once per process) is emptied and then
+	/// put back, the billing stand-in's owned purchases are dropped, so all is left as found. Restart starts the game
+	/// again on the same folder; the owned purchases stay, as Google keeps them. Log holds what the game logged.
 	/// </summary>
-	static class InProcessGame
+	sealed class InProcessGame : IDisposable
 	{
+		public static readonly string[] LedgerFiles = new[] { "FILE", "SIGN" }.Select(f => (string)typeof(Persistence).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).ToArray();
+		public static byte[][] SaveLedger() { return LedgerFiles.Select(f => File.Exists(f) ? File.ReadAllBytes(f) : null).ToArray(); }
+		public static void RestoreLedger(byte[][] saved)
+		{
+			for (int i = 0; i < 2; i++) if (saved[i] != null) File.WriteAllBytes(LedgerFiles[i], saved[i]); else File.Delete(LedgerFiles[i]);
+		}
+
+		readonly byte[][] _ledger = SaveLedger();
+		readonly string _dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+		readonly TextWriter _error = Console.Error;
+		public readonly StringWriter Log = new StringWriter();
+		public GamePlayer Player;
+
+		public InProcessGame()
+		{
+			Console.SetError(Log);
+			TRXFacade.RemoveAllTransactions();
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", PlayerRun.NewDataDir());
+			Restart();
+		}
+
+		public void Restart()
+		{
+			Clear();
+			Player = new GamePlayer();
+			Player.Start();
+		}
+
+		public string Run(params string[] commands) { return string.Concat(commands.Select(Player.Run)); }
+
+		/// <summary>The game alone on the given folder (ledger and billing untouched); End clears the registries.</summary>
 		public static GamePlayer Start(string dataDir)
 		{
-			End();
+			Clear();
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 			var player = new GamePlayer();
 			player.Start();
 			return player;
 		}
 
-		public static void End()
+		public static void End() { Clear(); }
+
+		static object Static(Type type, string field) { return type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
+
+		static void Clear()
 		{
 			MergedServiceProvider.Destroy();
-			((System.Collections.IDictionary)typeof(ServiceLocator).GetField("serviceDict", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+			((System.Collections.IDictionary)Static(typeof(MergedServiceProvider), "_serviceDict")).Clear();
+			((System.Collections.IList)Static(typeof(MergedServiceProvider), "_uninitializedServices")).Clear();
+			((System.Collections.IDictionary)Static(typeof(ServiceLocator), "serviceDict")).Clear();
 			typeof(ServiceLocator).GetProperty("isBooted").SetValue(null, false);
+		}
+
+		public void Dispose()
+		{
+			Clear();
+			((System.Collections.IDictionary)Static(typeof(GoogleIAB), "Owned")).Clear();
+			GoogleIAB.TestSetNextPurchasePaid(false);
+			RestoreLedger(_ledger);
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", _dataDir);
+			Console.SetError(_error);
 		}
 	}
 
@@ -115,6 +166,116 @@ namespace Tests
 			string output = PlayerRun.Run(dir, "place 0 0", "wait 60", "screen", "quit");
 			Assert.Contains("reason: score_reward, amount: 70", output);
 			Assert.Equal("70", Field(Screens(output)[0].Split("also visible:")[1], "coinText"));
+		}
+
+		[Fact]
+		public void APaidPurchaseGrantsItsGoodsOnceAndTheRefusedVerificationTracksNoRevenue()
+		{
+			using (var game = new InProcessGame())
+			{
+				var store = ServiceLocator.GetStore();
+				var storeManager = MergedServiceProvider.GetService<StoreManager>();
+				// A paid purchase and an unpaid one queued behind it: each request runs alone and gets its own answer.
+				var answers = new List<string>();
+				GoogleIAB.TestSetNextPurchasePaid(true);
+				store.PurchaseProductWithType(ProductType.PACK_LARGE, p => { answers.Add("paid " + p.id); return true; }, e => answers.Add(e.ToString()));
+				store.PurchaseProductWithType(ProductType.PACK_XLARGE, p => { answers.Add("paid " + p.id); return true; }, e => answers.Add(e.ToString()));
+				game.Run("wait 10");
+				Assert.Equal(new[] { "paid coins_large", "PURCHASE_CANCELLED" }, answers);
+
+				GoogleIAB.TestSetNextPurchasePaid(true);
+				string screen = game.Run("press StoreButton", "press MediumPackButton", "screen");
+				Assert.Contains("menu: MainMenu > Reward", screen);
+				Assert.Equal("500", Field(screen, "priceText"));
+				Assert.Equal(500, ServiceLocator.GetFinance().GetBalance());
+
+				GoogleIAB.TestSetNextPurchasePaid(true);
+				screen = game.Run("press CloseButton", "press StoreButton", "press CoinDoublerButton", "screen");
+				Assert.Contains("'Coin Doubler'", screen);
+				GoogleIAB.TestSetNextPurchasePaid(true);
+				game.Run("press OkButton", "press StoreButton", "press RemoveAdsButton", "press OkButton");
+				Assert.True(storeManager.hasCoinDoubler);
+				Assert.True(storeManager.hasRemoveAds);
+				Assert.False(ServiceLocator.GetSettings().GetSettingBool(SettingsType.ADS_ENABLED));
+
+				// Verified only with the store's key, which is not here: every purchase is tracked, no revenue is.
+				string log = game.Log.ToString();
+				Assert.Equal(4, Regex.Matches(log, "Verification failed").Count);
+				Assert.Equal(4, Regex.Matches(log, "\\[AppLovin\\] Event iap").Count);
+				Assert.DoesNotContain("revenue", log);
+
+				game.Run("press PlayButton");
+				Assert.Equal(new Color(120f / 255f, 90f / 255f, 33f / 255f), UnityEngine.Object.FindObjectOfType<InGameMenu>().coinText.color);
+
+				// Restarted: the coin pack was consumed and is not granted again; the doubler and ad removal stay.
+				game.Restart();
+				Assert.Equal(500, ServiceLocator.GetFinance().GetBalance());
+				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasCoinDoubler);
+				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasRemoveAds);
+			}
+		}
+
+		[Fact]
+		public void OwnedProductsAreRestoredOnStartAndTheSettingsRestoreClosesTheLoadingCircle()
+		{
+			using (var game = new InProcessGame())
+			{
+				Assert.Equal(0, ServiceLocator.GetFinance().GetBalance());
+				// Bought on another device (or not consumed before the app closed), and a product this version no longer sells.
+				GoogleIAB.TestAddOwnedPurchase("remove_ads");
+				GoogleIAB.TestAddOwnedPurchase("coins_large");
+				GoogleIAB.TestAddOwnedPurchase("retired_product");
+				game.Restart();
+				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasRemoveAds);
+				Assert.Equal(3000, ServiceLocator.GetFinance().GetBalance());
+				game.Restart();
+				Assert.Equal(3000, ServiceLocator.GetFinance().GetBalance());
+				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasRemoveAds);
+
+				game.Run("press SettingsButton");
+				UnityEngine.Object.FindObjectOfType<SettingsMenu>().OnRestorePurchases();
+				string screen = game.Run("screen");
+				Assert.False(LoadingCircle.isVisible);
+				Assert.Contains("menu: MainMenu > Settings > GenericPopup", screen);
+			}
+		}
+
+		class QueueStore : Store
+		{
+			public QueueStore() : base(null) { }
+			public override event OnPurchaseProductHandler OnPurchaseProduct { add { } remove { } }
+			public override void FetchProducts(Action<bool> callback = null) { }
+			public override void RestorePurchases(Action<bool, Product[]> callback) { }
+			public override void PurchaseProductWithType(int productType, Func<Product, bool> confirm, Action<StoreError> failure) { }
+			public void Make(IStoreRequest request) { MakeRequest(request); }
+			public void Complete() { OnRequestComplete(); }
+			public void Clear() { ClearQueue(); }
+		}
+
+		class Request : IStoreRequest
+		{
+			readonly List<string> _log; readonly string _name;
+			public Request(List<string> log, string name) { _log = log; _name = name; }
+			public void Execute() { _log.Add(_name); }
+			public void Destroy() { _log.Add("/" + _name); }
+		}
+
+		[Fact]
+		public void StoreRequestsRunOneAtATimeAndAFailureDropsTheQueued()
+		{
+			var log = new List<string>();
+			var store = new QueueStore();
+			store.Make(new Request(log, "a"));
+			store.Make(new Request(log, "b"));
+			store.Make(new Request(log, "c"));
+			Assert.Equal(new[] { "a" }, log);
+			store.Complete();
+			Assert.Equal(new[] { "a", "/a", "b" }, log);
+			// A failed fetch clears the queue and completes its request: c never runs.
+			store.Clear();
+			store.Complete();
+			store.Make(new Request(log, "d"));
+			Assert.Equal(new[] { "a", "/a", "b", "/b", "d" }, log);
 		}
 	}
 }
