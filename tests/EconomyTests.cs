@@ -100,22 +100,26 @@ namespace Tests
 		}
 
 		[Fact]
-		public void TheLedgerSumsValidTransactionsAndIsWipedWhenTampered()
+		public void FinanceSpendsOnlyWhatTheLedgerHoldsAndATamperedLedgerIsWiped()
 		{
-			var files = InProcessGame.LedgerFiles;
-			var saved = InProcessGame.SaveLedger();
-			try
+			using (new InProcessGame())
 			{
-				TRXFacade.RemoveAllTransactions();
+				var finance = ServiceLocator.GetFinance();
+				string answers = "";
+				finance.Reward(Reason.SCORE_REWARD, 35);
+				finance.Purchase(Item.REPLACE_PIECE_BOOSTER, 50, () => answers += "spent ", () => answers += "refused ");
+				finance.Reward(Reason.LEVEL_UP, 250);
+				finance.Purchase(Item.REPLACE_PIECE_BOOSTER, 50, () => answers += "spent ", () => answers += "refused ");
+				Assert.Equal("refused spent ", answers);
+				Assert.Equal(235, finance.GetBalance());
 				TRXFacade.BalanceUpdate(Reason.INITIAL, 100);
-				TRXFacade.BalanceUpdate(Reason.SCORE_REWARD, 35);
-				TRXFacade.BalanceUpdate(Reason.SPENT, -50);
 				TRXFacade.BalanceUpdate(Reason.INITIAL, 100);   // INITIAL is granted once
-				TRXFacade.BalanceUpdate(Reason.LEVEL_UP, 0);    // a zero change is no transaction
-				Assert.Equal(85, TRXFacade.GetBalance());
-				Assert.Equal(3, TRXFacade.GetTransactions().Count);
+				TRXFacade.BalanceUpdate(Reason.PURCHASE, 0);    // a zero change is no transaction
+				Assert.Equal(335, TRXFacade.GetBalance());
+				Assert.Equal(4, TRXFacade.GetTransactions().Count);
 
 				// The ledger of a bigger balance under the old signature: the signature fails and all coins go.
+				var files = InProcessGame.LedgerFiles;
 				byte[] signature = File.ReadAllBytes(files[1]);
 				TRXFacade.BalanceUpdate(Reason.PURCHASE, 5000);
 				File.WriteAllBytes(files[1], signature);
@@ -125,7 +129,6 @@ namespace Tests
 				File.WriteAllText(files[0], "not a ledger");
 				Assert.Equal(0, TRXFacade.GetBalance());
 			}
-			finally { InProcessGame.RestoreLedger(saved); }
 		}
 
 		[Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -145,7 +146,12 @@ namespace Tests
 		[Fact]
 		public void TheHighScoreOnlyRisesAndGoesToPlayGamesAndToFacebookOnceLoggedIn()
 		{
+			// A new launch: Play Games' sign-in (kept by the plug-in for the process) starts afresh.
+			var playGames = typeof(GooglePlayGames.PlayGamesPlatform).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+			object signedIn = playGames.GetValue(null);
+			playGames.SetValue(null, null);
 			var ledger = InProcessGame.SaveLedger();
+			string dataDir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 			var player = InProcessGame.Start(Prefs("s\thighscore\t3000000000"));
 			try
 			{
@@ -178,6 +184,8 @@ namespace Tests
 				Facebook.Unity.FB.LogOut();
 				InProcessGame.End();
 				InProcessGame.RestoreLedger(ledger);
+				Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+				playGames.SetValue(null, signedIn);
 			}
 		}
 

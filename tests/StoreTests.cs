@@ -17,7 +17,7 @@ namespace Tests
 	/// <summary>
 	/// The game run in this test process, for what only a test's own call can do (a paid purchase). The game's
 	/// registries are cleared before and after, the coin ledger (its path is fixed once per process) is emptied and then
-	/// put back, the billing stand-in's owned purchases are dropped, so all is left as found. Restart starts the game
+	/// put back, the billing stand-in's owned purchases are dropped and Play Games signed out, so all is left as found. Restart starts the game
 	/// again on the same folder; the owned purchases stay, as Google keeps them. Log holds what the game logged.
 	/// </summary>
 	sealed class InProcessGame : IDisposable
@@ -35,11 +35,12 @@ namespace Tests
 		public readonly StringWriter Log = new StringWriter();
 		public GamePlayer Player;
 
-		public InProcessGame()
+		public InProcessGame(string prefs = "")
 		{
 			Console.SetError(Log);
 			TRXFacade.RemoveAllTransactions();
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", PlayerRun.NewDataDir());
+			File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_DIR"), "PlayerPrefs.txt"), prefs + "\n");
 			Restart();
 		}
 
@@ -80,6 +81,7 @@ namespace Tests
 			Clear();
 			((System.Collections.IDictionary)Static(typeof(GoogleIAB), "Owned")).Clear();
 			GoogleIAB.TestSetNextPurchasePaid(false);
+			GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
 			RestoreLedger(_ledger);
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", _dataDir);
 			Console.SetError(_error);
@@ -171,7 +173,7 @@ namespace Tests
 		[Fact]
 		public void APaidPurchaseGrantsItsGoodsOnceAndTheRefusedVerificationTracksNoRevenue()
 		{
-			using (var game = new InProcessGame())
+			using (var game = new InProcessGame("i\tgame_end_count\t3"))
 			{
 				var store = ServiceLocator.GetStore();
 				var storeManager = MergedServiceProvider.GetService<StoreManager>();
@@ -189,14 +191,17 @@ namespace Tests
 				Assert.Equal("500", Field(screen, "priceText"));
 				Assert.Equal(500, ServiceLocator.GetFinance().GetBalance());
 
+				// The starter pack: 3400 coins and the coin doubler.
 				GoogleIAB.TestSetNextPurchasePaid(true);
-				screen = game.Run("press CloseButton", "press StoreButton", "press CoinDoublerButton", "screen");
-				Assert.Contains("'Coin Doubler'", screen);
+				screen = game.Run("press CloseButton", "press StarterPackButton", "press BuyStarterPackButton", "screen");
+				Assert.Contains("'Starter Pack'", screen);
+				Assert.Equal(3900, ServiceLocator.GetFinance().GetBalance());
 				GoogleIAB.TestSetNextPurchasePaid(true);
 				game.Run("press OkButton", "press StoreButton", "press RemoveAdsButton", "press OkButton");
+				Assert.True(storeManager.hasStarterPack);
 				Assert.True(storeManager.hasCoinDoubler);
 				Assert.True(storeManager.hasRemoveAds);
-				Assert.False(ServiceLocator.GetSettings().GetSettingBool(SettingsType.ADS_ENABLED));
+				Assert.False(ServiceLocator.GetAdvertising().CanShowInterstitial(MoPubAdUnits.INTERSTITIAL));
 
 				// Verified only with the store's key, which is not here: every purchase is tracked, no revenue is.
 				string log = game.Log.ToString();
@@ -207,10 +212,10 @@ namespace Tests
 				game.Run("press PlayButton");
 				Assert.Equal(new Color(120f / 255f, 90f / 255f, 33f / 255f), UnityEngine.Object.FindObjectOfType<InGameMenu>().coinText.color);
 
-				// Restarted: the coin pack was consumed and is not granted again; the doubler and ad removal stay.
+				// Restarted: the coin pack was consumed and is not granted again; the starter pack and ad removal stay.
 				game.Restart();
-				Assert.Equal(500, ServiceLocator.GetFinance().GetBalance());
-				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasCoinDoubler);
+				Assert.Equal(3900, ServiceLocator.GetFinance().GetBalance());
+				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasStarterPack);
 				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasRemoveAds);
 			}
 		}
@@ -231,6 +236,8 @@ namespace Tests
 				game.Restart();
 				Assert.Equal(3000, ServiceLocator.GetFinance().GetBalance());
 				Assert.True(MergedServiceProvider.GetService<StoreManager>().hasRemoveAds);
+				// Only the consumed coin purchase is tracked as a purchase; an owned item restored on each start is not.
+				Assert.Single(Regex.Matches(game.Log.ToString(), "Verification failed"));
 
 				game.Run("press SettingsButton");
 				UnityEngine.Object.FindObjectOfType<SettingsMenu>().OnRestorePurchases();
