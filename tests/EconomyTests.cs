@@ -16,7 +16,7 @@ namespace Tests
 
 		/// <summary>A data folder with a saved round (tutorial done, one round ended before) whose board is full but for
 		/// cell 0 0, without a group to merge: placing the tray's ONE there ends the round with the given coins.</summary>
-		static string LastMoveOfARound(int coins, string prefs = "")
+		internal static string LastMoveOfARound(int coins, string prefs = "")
 		{
 			var blocks = Enumerable.Range(1, 24).Select(i => "{\"position\":{\"x\":" + i % 5 + ",\"y\":" + i / 5 + "},\"type\":" + (2 + (i % 5 + i / 5) % 2) + "}");
 			string state = "{\"board\":{\"maxUnlockedBlock\":2,\"blockData\":[" + string.Join(",", blocks) + "],\"activePiece\":{\"blocks\":[1],"
@@ -82,6 +82,7 @@ namespace Tests
 			Assert.Equal("250", Field(screens[2], "coinText"));
 			// 250 coins for a price of 1000: the store is offered and nothing is spent.
 			Assert.Contains("menu: InGame > InGameStore", screens[3]);
+			Assert.Equal("$0.99", Field(screens[3], "mediumPackPriceText"));
 			Assert.Equal("250", Field(screens[3], "coinText"));
 			Assert.Equal(2, Regex.Matches(output, "reason: replace_piece_booster").Count);
 		}
@@ -97,6 +98,30 @@ namespace Tests
 			Assert.Contains("GameOver > MergedInformationPopup", screens[1]);
 			Assert.Equal("0", Field(screens[1], "mergedText"));
 			Assert.Contains("GameOver > LevelInformationPopup", screens[2]);
+		}
+
+		[Fact]
+		public void EachQuestionMarkShowsUntilItsPopupIsOpenedOnce()
+		{
+			string prefs = File.ReadAllText(Path.Combine(LastMoveOfARound(35), "PlayerPrefs.txt"));
+			using (var game = new InProcessGame(prefs))
+			{
+				Func<bool[]> shown = () =>
+				{
+					var menu = UnityEngine.Object.FindObjectOfType<GameOverMenu>();
+					return new[] { menu.coinsQuestionMarkGO.activeSelf, menu.mergedQuestionMarkGO.activeSelf, menu.levelWidget.questionMarkGO.activeSelf };
+				};
+				game.Run(EndTheRound);
+				Assert.Equal(new[] { true, true, true }, shown());
+				game.Run("press CoinInfoButton", "press CloseButton", "press LevelButton", "press CloseButton");
+				Assert.Equal(new[] { false, true, false }, shown());
+
+				// The next round's game over.
+				ServiceLocator.GetDB().SetString("gameState", prefs.Split('\n').First(l => l.StartsWith("s\tgameState")).Split('\t')[2], true);
+				game.Restart();
+				game.Run(EndTheRound);
+				Assert.Equal(new[] { false, true, false }, shown());
+			}
 		}
 
 		[Fact]
