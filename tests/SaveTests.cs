@@ -40,6 +40,8 @@ namespace Tests
 				+ "\"previewPiece\":{\"blocks\":[1],\"rotation\":0}},\"score\":{\"merges\":5,\"rawScore\":50,\"coins\":4},\"analytics\":{}}");
 		}
 
+		static string FirstScene(string output) { return Regex.Match(output, "scene: (\\w+)").Groups[1].Value; }
+
 		[Fact]
 		public void ARoundLeftByPauseHomeOrQuitComesBackAsItWasOnTheNextStart()
 		{
@@ -50,7 +52,7 @@ namespace Tests
 			Assert.Equal(Rounds(left), Rounds(resumed).Take(2));
 			Assert.Contains("scene: MainMenu", resumed);
 			string again = Run(dir, "Normal", "screen", "quit-app");
-			Assert.StartsWith("scene: Game", again);
+			Assert.Equal("Game", FirstScene(again));
 			Assert.Equal(Rounds(left), Rounds(again));
 			Assert.Equal(Rounds(left), Rounds(Run(dir, "Normal", "screen", "quit")));
 			Assert.DoesNotContain("Exception", left + resumed + again);
@@ -90,12 +92,12 @@ namespace Tests
 			string dir = PlayerRun.NewDataDir();
 			Run(dir, "Normal", "press PlayButton", "place 1 2", "pause", "quit-app");
 			Assert.Null(SavedState(dir));
-			Assert.StartsWith("scene: MainMenu", Run(dir, "Normal", "screen", "quit"));
+			Assert.Equal("MainMenu", FirstScene(Run(dir, "Normal", "screen", "quit")));
 
 			dir = LastMove();
 			Assert.Contains("menu: InGame > RewardedVideo", Run(dir, "Normal", "place 0 0", "wait 300", "screen", "pause", "quit-app"));
 			Assert.Null(SavedState(dir));
-			Assert.StartsWith("scene: MainMenu", Run(dir, "Normal", "screen", "quit"));
+			Assert.Equal("MainMenu", FirstScene(Run(dir, "Normal", "screen", "quit")));
 		}
 
 		[Fact]
