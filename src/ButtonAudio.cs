@@ -5,7 +5,7 @@ using Assets.Scripts.Framework.Services;
 public class ButtonAudio : MonoBehaviour 
 {
 	/// <summary>
-	/// SILENT plays nothing and DEFAULT plays CLICK; any other value is played as is.
+	/// SILENT plays nothing and NONE plays CLICK; any other value is played as is.
 	/// </summary>
 	public AudioService.Dictionary.Effect effect;
 

@@ -143,7 +143,7 @@ namespace Player
 			var named = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => string.Equals(b.name, name, StringComparison.OrdinalIgnoreCase)).ToList();
 			var usable = named.Where(b => b.IsActive() && b.IsInteractable()).ToList();
 			if (usable.Count == 0) throw new PlayerError(named.Count == 0 ? "no button '" + name + "' on the screen (see screen)" : "button '" + name + "' is not interactable");
-			if (EventSystem.current != null && !EventSystem.current.enabled) throw new PlayerError("input is blocked (the event system is off)");
+			if (EventSystem.current == null) throw new PlayerError("input is blocked (the event system is off)");
 			if (LoadingCircle.isVisible) throw new PlayerError("the loading circle covers the screen");
 			var top = TopMenu();
 			var button = usable.FirstOrDefault(b => top != null && Under(b.transform, top.transform))
