@@ -19,6 +19,8 @@ public class Finger : MonoBehaviour
     private void Awake()
     {
         _spriteRenderers = GetComponentsInChildren<SpriteRenderer>();
+        // Until a play call, the hand is held where it was spawned.
+        _initialPosition = transform.position;
         StartCoroutine(AnimationLoop());
     }
 

@@ -126,7 +126,7 @@ public class MultiPieceTutorial : MonoBehaviour, MessageBus.Subscriber {
             this.isInitialTutorialFinished = true;
 
             /* Unsubscribe from events */
-            this.bus.Unsubscribe(MessageBus.Topic.PIECE_SPAWN, this);
+            this.bus.Unsubscribe(MessageBus.Topic.PIECE_PLACE, this);
             this.bus.Unsubscribe(MessageBus.Topic.PIECE_ROTATE, this);
 
             if (this.finger != null) {

@@ -66,7 +66,8 @@ public class PagedScrollRect : ScrollRect
 		// if the horizontalNormalizedDiff is less than zero, they're scrolling to the left. Otherwise to the right
 		if (Mathf.Abs(horizontalNormalizedDiff) < acceptableDragThreshold || horizontalNormalizedDiff < 0) 
 		{
-			_pageIndex = currentPageIndex;
+			// Below the threshold the view stays on the nearest page, the one the drag started on.
+			_pageIndex = Mathf.Abs(horizontalNormalizedDiff) < acceptableDragThreshold ? Mathf.RoundToInt(currentContentWorldPosition / pageWidth) : currentPageIndex;
 		} 
 		else 
 		{

@@ -65,12 +65,12 @@ public class RewardedVideoLitePopup : Popup
         }
         else
         {
-            // duration is in seconds; 7200 gives 2 hours. The "#.#" format prints one optional
-            // decimal, so 5400 shows 1.5.
+            // duration is in seconds; 7200 gives 2 hours. The "0.#" format prints one optional
+            // decimal, so 5400 shows 1.5 and 1800 shows 0.5.
             var duration = new TimeSpan(0, 0, MergedServiceProvider.GetService<RewardedVideoManager>().duration);
             var watchText = Watch.GetComponentInChildren<Text>();
             watchText.text = ServiceLocator.GetLocalization().GetString(LocalizationKeys.WATCH_NOW);
-            info.text = string.Format(ServiceLocator.GetLocalization().GetString(LocalizationKeys.WATCH_A_VIDEO_TO_REFRESH_DOUBLE_COINS), duration.TotalHours.ToString("#.#"));
+            info.text = string.Format(ServiceLocator.GetLocalization().GetString(LocalizationKeys.WATCH_A_VIDEO_TO_REFRESH_DOUBLE_COINS), duration.TotalHours.ToString("0.#"));
         }
     }
 }

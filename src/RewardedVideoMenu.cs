@@ -55,6 +55,8 @@ public class RewardedVideoMenu : Popup
 
 	public override void OnClose()
 	{
+		// Added on each showing, so removed on each close; a later showing adds its own.
+		acceptButton.onClick.RemoveListener(OnClose);
 		_menuManager.Pop();
 		if(onClose != null)
 		{

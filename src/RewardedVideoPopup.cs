@@ -97,10 +97,10 @@ public class RewardedVideoPopup : Popup
 	{
 		base.OnMenuWillAppear();
 
-		// duration is in seconds; 7200 gives "2", and anything under 0.05 hours formats as an
-		// empty string with "#.#".
+		// duration is in seconds; 7200 gives "2", 1800 gives "0.5", and anything under 0.05 hours
+		// formats as "0" with "0.#".
 		var timespan = new TimeSpan(0, 0, MergedServiceProvider.GetService<RewardedVideoManager>().duration);
-		InfoText.text = string.Format(ServiceLocator.GetLocalization().GetString(LocalizationKeys.WATCH_A_VIDEO_TO_DOUBLE_COINS), timespan.TotalHours.ToString("#.#"));
+		InfoText.text = string.Format(ServiceLocator.GetLocalization().GetString(LocalizationKeys.WATCH_A_VIDEO_TO_DOUBLE_COINS), timespan.TotalHours.ToString("0.#"));
 
 		// only refresh UI if IAP products available
 		if(ServiceLocator.GetStore().didFetchProducts)

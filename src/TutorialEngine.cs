@@ -68,7 +68,7 @@ public class TutorialEngine : Subscriber {
     }
 
     ~TutorialEngine() {
-        _messageBus.Unsubscribe(Topic.BLOCK_PLACE, this);
+        _messageBus.Unsubscribe(Topic.PIECE_PLACE, this);
     }
     
     /// <summary>

@@ -13,6 +13,7 @@ public class UIMaskComponent : MonoBehaviour {
 
     Image _image;
     UIMaskRenderer _maskRenderer;
+    Sprite _screenSprite;
 
 	public void Initialize() {
         // Hidden until AnimateIn.
@@ -64,8 +65,10 @@ public class UIMaskComponent : MonoBehaviour {
 
     void CreateScreenFillImage() {
         // The texture is sized to the screen at creation; later size changes are not followed.
+        // The previous Initialize's texture and sprite are released first.
+        if (_screenSprite != null) { Destroy(_screenSprite.texture); Destroy(_screenSprite); }
         Sprite screenSprite = Sprite.Create(new Texture2D(Screen.width, Screen.height, TextureFormat.ARGB32, false), new Rect(0,0,Screen.width,Screen.height), Vector2.one);
-        _image.sprite = screenSprite;
+        _image.sprite = _screenSprite = screenSprite;
         _image.material.SetColor("_Color", FillColor);
         _image.SetMaterialDirty();
     }

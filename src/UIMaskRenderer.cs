@@ -41,9 +41,9 @@ public class UIMaskRenderer : MonoBehaviour {
     }
 
     void ClearRenderTexture() {
-        // The target is switched before the texture is destroyed, so the camera never points at a
+        // The target is cleared before the texture is destroyed, so the camera never points at a
         // destroyed texture.
-        renderCamera.targetTexture = RenderTexture.GetTemporary(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
+        renderCamera.targetTexture = null;
         DestroyImmediate(_renderTexture);
         _renderTexture = null;
     }

@@ -42,7 +42,8 @@ namespace MenuSystem
 		public Menu PresentMenu(MenuType type) 
 		{
 			// check if requested menu exists and is not a duplicate
-			Menu requestedMenu = _menus[type];
+			Menu requestedMenu;
+			_menus.TryGetValue(type, out requestedMenu);
 			Menu presentingMenu = activeMenu;
 			// Asking again for the menu that is already on top returns null and changes nothing.
 			if (requestedMenu == null || requestedMenu == activeMenu)
