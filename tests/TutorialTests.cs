@@ -99,6 +99,35 @@ namespace Tests
 			Assert.Contains("m_first_display_key\t0", Prefs(dir));
 		}
 
+		[Fact]
+		public void AShortDragBackStaysOnThePage()
+		{
+			StandIn.Reset();
+			// Five pages of 400 in a 400-wide view, the content's left edge at the view's left, resting on page 2.
+			var view = new GameObject("Pages", typeof(RectTransform));
+			view.SetActive(false);
+			((RectTransform)view.transform).sizeDelta = new Vector2(400, 300);
+			var content = new GameObject("Content", typeof(RectTransform)).GetComponent<RectTransform>();
+			content.SetParent(view.transform);
+			content.anchorMin = content.anchorMax = content.pivot = new Vector2(0, 0.5f);
+			content.sizeDelta = new Vector2(2000, 300);
+			var pages = view.AddComponent<PagedScrollRect>();
+			pages.content = content;
+			pages.pageWidth = 400;
+			pages.indicatorPanel = view.AddComponent<IndicatorPanel>();
+			pages.indicatorPanel.indicators = new UnityEngine.UI.Image[0];
+			view.SetActive(true);
+			pages.horizontalNormalizedPosition = 0.5f;
+
+			// A 20-point drag back, below the flip threshold.
+			var drag = new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(20, 0) };
+			pages.OnBeginDrag(drag);
+			pages.OnDrag(drag);
+			pages.OnEndDrag(drag);
+			StandIn.Frames(30);
+			Assert.Equal(0.5f, pages.horizontalNormalizedPosition, 3);
+		}
+
 		/// <summary>Coins as the game's ledger records a purchase of them.</summary>
 		static void GiveCoins(string dir, int amount)
 		{
