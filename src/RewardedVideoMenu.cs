@@ -150,13 +150,11 @@ public class RewardedVideoMenu : Popup
 			// Ceiling rounding moves the number up at once: going from 10 to 20 at tween value
 			// 0.05 already shows 11.
 			targetText.text = (currentValue + Mathf.CeilToInt((targetValue - currentValue) * value)).ToString();
-		}, 0f, 1f, duration).setEase(LeanTweenType.easeOutQuad).setOnComplete(() =>
-		{
-			// Snaps to the exact end state in case the last tween step stopped short of 1.
-			targetCircle.fillAmount = targetProgress;
-			targetText.text = targetValue.ToString();
-		}
-		).WaitUntilComplete());
+		}, 0f, 1f, duration).setEase(LeanTweenType.easeOutQuad).WaitUntilComplete());
+		// Snaps to the exact end state in case the last tween step stopped short of 1; after the
+		// wait, as WaitUntilComplete replaces the tween's onComplete.
+		targetCircle.fillAmount = targetProgress;
+		targetText.text = targetValue.ToString();
 	}
 
 	/// <summary>
@@ -349,8 +347,8 @@ public class RewardedVideoMenu : Popup
 public static class LeanTweenExtensions
 {
 	/// <summary>
-	/// Replaces any earlier onComplete on the tween, so call it after setOnComplete or that
-	/// callback is lost.
+	/// Replaces any earlier onComplete on the tween, so a callback set by setOnComplete before it
+	/// is lost; run what must follow the tween after the wait.
 	/// </summary>
 	public static IEnumerator WaitUntilComplete(this LTDescr leanTweenDescr)
 	{
