@@ -15,6 +15,7 @@ public class InGameMenu : Menu, MessageBus.Subscriber {
 	public TrashCan trashCan;
 
 	MessageBus _messageBus;
+	StoreManager _storeManager;
 
 	// MonoBehaviour
 
@@ -38,14 +39,16 @@ public class InGameMenu : Menu, MessageBus.Subscriber {
 		ServiceLocator.GetFinance().AddBalanceUpdateListener(OnBalanceUpdate);
 
 		UpdateCoinColor();
-		MergedServiceProvider.GetService<StoreManager>().OnStoreUpdate += HandleOnStoreUpdate;
+		// Kept, as the bus is: the scene's services may be unbound before this menu's OnDestroy.
+		_storeManager = MergedServiceProvider.GetService<StoreManager>();
+		_storeManager.OnStoreUpdate += HandleOnStoreUpdate;
 	}
 
 	void OnDestroy() {
 		_messageBus.Unsubscribe(MessageBus.Topic.SCORE_UPDATE, this);
 		ServiceLocator.GetHighScore().RemoveListener(OnHighScoreUpdate);
 		ServiceLocator.GetFinance().RemoveBalanceUpdateListener(OnBalanceUpdate);
-		MergedServiceProvider.GetService<StoreManager>().OnStoreUpdate -= HandleOnStoreUpdate;
+		_storeManager.OnStoreUpdate -= HandleOnStoreUpdate;
 		MergedServiceProvider.GetService<UpdateManager>().OnUpdateAvailable -= HandleOnUpdateAvailable;
 	}
 
