@@ -92,7 +92,7 @@ public class Game : MonoBehaviour, MessageBus.Subscriber
 		configGameType.InitializeGameType();
         _pieceGeneratorObject = configGameType.ConfiguredPieceGen;
         // Instantiated so weight updates and unlocked block types change this copy, not the
-        // configured asset. UpdatePieceWeights, however, writes to the configured asset.
+        // configured asset.
         PieceGenerator pieceGenerator = Instantiate(_pieceGeneratorObject);
         pieceGenerator.Init(_defaultBlockGenerator, _defaultMessageBus);
         _defaultPieceGenerator = pieceGenerator;
@@ -561,7 +561,7 @@ public class Game : MonoBehaviour, MessageBus.Subscriber
 
     private void UpdatePieceWeights(Dictionary<string, int> pieceWeights)
     {
-        _pieceGeneratorObject.UpdateWithDictionary(pieceWeights, overwritePreviousValues: true);
+        ((PieceGenerator)_defaultPieceGenerator).UpdateWithDictionary(pieceWeights, overwritePreviousValues: true);
     }
 
     /// <summary>

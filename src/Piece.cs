@@ -118,7 +118,7 @@ public class Piece : MonoBehaviour, IPiece
             // Final angle is absolute (-90 * count), and the tween's completion snaps to it.
             finalRotation.z = -90f * _rotationCount;
 
-            LeanTween.rotateZ(gameObject, gameObject.transform.rotation.z - 90 * _rotationCount, 0.2f).setOnComplete(() => {
+            LeanTween.rotateZ(gameObject, finalRotation.z, 0.2f).setOnComplete(() => {
                 transform.eulerAngles = finalRotation;
             });
 
@@ -130,7 +130,7 @@ public class Piece : MonoBehaviour, IPiece
                 var blockRotation = b.transform.eulerAngles;
                 blockRotation.z = 90 * _rotationCount;
 
-                LeanTween.rotateZ(b.transform.gameObject, b.transform.rotation.z + 90 * _rotationCount, 0.2f).setOnComplete(() => {
+                LeanTween.rotateZ(b.transform.gameObject, blockRotation.z, 0.2f).setOnComplete(() => {
                     b.transform.eulerAngles = blockRotation;
                 });
             });
@@ -184,8 +184,9 @@ public class Piece : MonoBehaviour, IPiece
             float lerpInverse = elapsedSeconds / transitionTime;
 
             // For 0.2 s after the drag starts the piece eases up by _floatDistance and across by
-            // _Xpos, added in steps so the finger movement above is kept.
-            if (_didStartDrag && lerpInverse < 1f) {
+            // _Xpos, added in steps so the finger movement above is kept; the first event after
+            // the window adds what is left (Lerp clamps at 1).
+            if (_didStartDrag && (lerpInverse < 1f || _previousLerpValue != _floatDistance || _previousLerpXValue != _Xpos)) {
                 float lerpValue = Mathf.Lerp(0f, _floatDistance, lerpInverse);
                 float jumpDistance = lerpValue - _previousLerpValue;
 

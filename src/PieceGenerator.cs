@@ -36,7 +36,6 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
 	{
 		_blockGenerator = blockGenerator;
 		_messageBus = messageBus;
-		LoadFromFile();
 
         // Keys are the array indices of the data entries.
         _pieceDescriptionsWithIDs = data.ToDictionary(d => Array.IndexOf(data, d), d => d);
@@ -47,6 +46,8 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
 		};
 
         _messageBus.Subscribe(MessageBus.Topic.BLOCK_LEVELUP, this);
+
+		LoadFromFile();
 	}
 
     private void SetUpDynamicWeight()
@@ -110,6 +111,9 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
         // The "M" key supplies the weight for SEVEN.
         datas[6].weight = dictionary["M"];
         data = datas;
+        // The tables Generate reads are rebuilt, so the new weights take effect at once.
+        _pieceDescriptionsWithIDs = data.ToDictionary(d => Array.IndexOf(data, d), d => d);
+        _singleDoubleWeights = new Dictionary<int, int>() { { 1, singleWeight }, { 2, doubleWeight } };
 
         if (overwritePreviousValues)
         {
@@ -205,14 +209,15 @@ public class PieceGenerator : ScriptableObject, MessageBus.Subscriber, IPieceGen
         }
 
 		for (int i = 0; i < typesCountInPiece; i++) {
-            if (filteredWeights.Count == 0) {
+            if (!ignoreWeights && filteredWeights.Count == 0) {
                 break;
             }
 
             BlockType blockType = BlockType.ONE;
             if (ignoreWeights) {
-                // With ignoreWeights, blocks are taken in pool order; typePool must be non-null
-                // here.
+                // With ignoreWeights, blocks are taken in pool order (the emptiness check above
+                // does not apply, so a pair of one type keeps both blocks); typePool must be
+                // non-null here.
                 blockType = typePool.ToArray()[i];
                 filteredWeights.Remove(i);
             }

@@ -36,7 +36,8 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
     {
         // A null type means an unweighted random piece and typePool is ignored; with a type, a
         // given typePool is taken as the piece's blocks in order, so a restored piece keeps its layout.
-        Piece instance = type.HasValue ? (Piece) pieceGenerator.Generate(typePool, type.Value, typePool != null) : (Piece) pieceGenerator.Generate();
+        // A pool with too few blocks for the type gives a weighted piece of that type instead.
+        Piece instance = type.HasValue ? (Piece) (pieceGenerator.Generate(typePool, type.Value, typePool != null) ?? pieceGenerator.Generate(null, type.Value)) : (Piece) pieceGenerator.Generate();
 
         instance.transform.SetParent(transform);
         instance.transform.localPosition = UnityEngine.Vector3.zero;

@@ -23,7 +23,8 @@ public class RegularPieceTray : PieceTray
             return null;
         }
 
-        Piece instance = type.HasValue ? (Piece) pieceGenerator.Generate(typePool, type.Value) : (Piece) pieceGenerator.Generate();
+        // A pool with too few blocks for the type gives a weighted piece of that type instead.
+        Piece instance = type.HasValue ? (Piece) (pieceGenerator.Generate(typePool, type.Value) ?? pieceGenerator.Generate(null, type.Value)) : (Piece) pieceGenerator.Generate();
 
         instance.transform.SetParent(transform);
         instance.transform.localPosition = UnityEngine.Vector3.zero;

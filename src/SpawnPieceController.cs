@@ -130,10 +130,10 @@ public class SpawnPieceController
 		if (CurrentPiece != null) 
 		{
 			CurrentPiece.Destroy();
+			currentSelectablePiece = null;
 		}
 
-		// This works only because the piece was destroyed first; otherwise the guarded setter
-		// would keep the old piece. The slot itself is never cleared.
+		// The slot is cleared above, so the guarded setter takes the preview.
 		CurrentPiece = PreviewPiece;		
 	
 		// Clears the backing field directly, because the setter cannot set null.

@@ -217,8 +217,8 @@ namespace GridSystem
 		}
 
 		/// <summary>
-		/// Picks count distinct random empty cells. If count exceeds the number of empty cells, the
-		/// retry loop never ends, and an empty list throws.
+		/// Picks count distinct random empty cells; with fewer empty cells than count, it returns
+		/// them all (none when the grid is full).
 		/// </summary>
 		public List<IntVector2> GetEmptyPosition(int count = 1)
 		{
@@ -233,7 +233,7 @@ namespace GridSystem
 				}
 			}
 
-			for (int i = 0; i < count; i++)
+			for (int i = 0; i < count && result.Count < lst.Count; i++)
 			{
 				// Random pos
 				IntVector2 pos = lst[UnityEngine.Random.Range(0, lst.Count)];
@@ -284,7 +284,7 @@ namespace GridSystem
 		/// </summary>
 		public Vector3 GetGridWorldPosition(int px, int py)	// px and py is array element to be found world position
 		{
-			return gameObject.transform.localToWorldMatrix * gridBlocks[px][py].gameObject.transform.position;
+			return gridBlocks[px][py].gameObject.transform.position;
 		}
 
 		/// <summary>

@@ -23,14 +23,14 @@ namespace GridSystem
 			{
 				if (_gridBlock != value)
 				{
-					// Placed fires before the field is set, so handlers still read the old null
-					// block; Removed fires after it is cleared.
-					if (_gridBlock == null && value != null && OnElementPlaced != null)
+					// Both events fire after the field is set, so handlers read the new block.
+					GridBlock previousBlock = _gridBlock;
+					this._gridBlock = value;
+
+					if (previousBlock == null && value != null && OnElementPlaced != null)
 					{
 						OnElementPlaced(this, EventArgs.Empty);
 					}
-
-					this._gridBlock = value;
 
 					if (_gridBlock == null && OnElementRemoved != null)
 					{

@@ -23,13 +23,14 @@ namespace InputSystem
 		{
 			if (isEnabled)
 			{
-				// Only touches are polled, so DetectMouse is never called and mouse selection
-				// stays inactive.
+				// Touches on iOS and Android; the mouse in the editor and on other platforms.
 				DetectTouches();
+#if UNITY_EDITOR || !(UNITY_IOS || UNITY_ANDROID)
+				DetectMouse();
+#endif
 			}
 		}
 
-		[Conditional("UNITY_EDITOR")]
 		private void DetectMouse()
 		{
 			if (Input.GetMouseButtonDown(0))
@@ -110,12 +111,12 @@ namespace InputSystem
 			selectable.Select(0);
 			var previousMousePosition = Input.mousePosition;
 
-			// Each frame's delta is taken from the starting position, because
-			// previousMousePosition is never updated.
+			// Each frame's delta is taken from the previous frame's position.
 			while (!Input.GetMouseButtonUp(0))
 			{
 				Vector3 deltaPosition = Input.mousePosition - previousMousePosition;
 				Vector3 worldPosition = camera.ScreenToWorldPoint(Input.mousePosition);
+				previousMousePosition = Input.mousePosition;
 
 				selectable.Drag(worldPosition, deltaPosition);
 
