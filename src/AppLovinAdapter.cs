@@ -86,6 +86,8 @@ class AppLovinAdapter : Provider, VideoAD
         {
             this.successCallback();
         }
+        // This play succeeded, so a later load failure (the reload on close) is not its failure.
+        this.failureCallback = null;
         // The reward runs first, then the ad is marked used until the reload requested on close
         // reports LOADED.
         this.isAvailable = false;

@@ -66,7 +66,10 @@ internal class NotificationProvider : Notification, Assets.Scripts.Framework.Ser
 		SceneAttachment.RemovePauseListener(OnPause);
 
 		CancelAll();
-		SetNotifications();
+		if (isEnabled)
+		{
+			SetNotifications();
+		}
 
 		ServiceLocator.GetDB().SetLong(KEY_D1_TIMESTAMP, day1timestamp, false);
 		ServiceLocator.GetDB().SetLong(KEY_D7_TIMESTAMP, day7timestamp, false);

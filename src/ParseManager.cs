@@ -65,6 +65,7 @@ public class ParseManager : MonoBehaviour, Provider {
 
 	private bool _isFetching;
 	private ParseConfig _workerThreadConfig;
+	private string _workerThreadError;
 
 	public void Awake() {
 		if (!isInitialized) {
@@ -90,11 +91,12 @@ public class ParseManager : MonoBehaviour, Provider {
 		// The continuation runs off the main thread, so it only stores the result; the coroutine
 		// below applies it on the main thread.
 		ParseConfig.GetAsync().ContinueWith(task => {
-			// On failure nothing is stored, so the waiting coroutine keeps polling and _isFetching
-			// stays true.
+			// On failure only the error is stored; the waiting coroutine reports it and ends.
 			if (!task.IsFaulted && !task.IsCanceled) {
 				var config = task.Result;
 				_workerThreadConfig = config;
+			} else {
+				_workerThreadError = task.IsCanceled ? "cancelled" : task.Exception.GetBaseException().Message;
 			}
 		});
 	}
@@ -162,8 +164,14 @@ public class ParseManager : MonoBehaviour, Provider {
 
 	private System.Collections.IEnumerator ConfigCallbackLoop() {
 		_isFetching = true;
-		while (_workerThreadConfig == null) {
+		while (_workerThreadConfig == null && _workerThreadError == null) {
 			yield return null;
+		}
+		if (_workerThreadError != null) {
+			Debug.LogWarning("[Parse] Config fetch failed: " + _workerThreadError);
+			_workerThreadError = null;
+			_isFetching = false;
+			yield break;
 		}
 
 		MoveConfigToMainThread(_workerThreadConfig);

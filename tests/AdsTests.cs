@@ -54,6 +54,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ABannerThatFailsToLoadLeavesTheNextRoundItsBanner()
+		{
+			Environment.SetEnvironmentVariable("AD_NO_FILL", "banner,rewarded");
+			try
+			{
+				using (var game = new InProcessGame(string.Join("\n", "i\tinitial_tutorial_finished\t1", "i\tgame_end_count\t1", SavedRound)))
+				{
+					game.Run("wait 10");
+					Environment.SetEnvironmentVariable("AD_NO_FILL", "rewarded");
+					game.Run("press PauseButton", "press RestartButton", "wait 60");
+					string log = game.Log.ToString();
+					int failed = log.IndexOf("Banner failed to load");
+					Assert.True(failed >= 0 && log.IndexOf("[MoPub] Showing banner", failed) > failed, log);
+				}
+			}
+			finally { Environment.SetEnvironmentVariable("AD_NO_FILL", null); }
+		}
+
+		[Fact]
 		public void NoAdsWhenAdsAreRemoved()
 		{
 			string output = Run(Seed("i\tads_enabled\t0", "i\thas_remove_ads\t1"), EndRound + "\nscreen\npress RestartButton\nwait 30\npress PauseButton\npress RestartButton\nwait 60", NoRewardedFill);
@@ -70,6 +89,23 @@ namespace Tests
 			// Without remote config the multiplier is 2: the bonus adds the round's 15 coins.
 			Assert.Contains("reason: video_reward, amount: 15,", output);
 			Assert.Contains("coinsGainedText: 30", output);
+		}
+
+		[Fact]
+		public void AVideoWatchedToTheEndIsNoFailureWhenTheNextVideoFailsToLoad()
+		{
+			using (var game = new InProcessGame(string.Join("\n", "i\tinitial_tutorial_finished\t1", "i\tgame_end_count\t1", SavedRound)))
+			{
+				game.Run("place 4 4", "wait 60");
+				// The video is loaded, then the network has none: the reload asked for on close fails.
+				Environment.SetEnvironmentVariable("AD_NO_FILL", "rewarded");
+				try { game.Run("press WatchButton"); }
+				finally { Environment.SetEnvironmentVariable("AD_NO_FILL", null); }
+				string log = game.Log.ToString();
+				Assert.Contains("reason: video_reward, amount: 15,", log);
+				Assert.Contains("AppLovin Callback: LOADFAILED", log);
+				Assert.DoesNotContain("[RVM] Video ad failed", log);
+			}
 		}
 
 		[Fact]

@@ -76,6 +76,18 @@ namespace Tests
 			Assert.DoesNotContain("Scheduled", output.Substring(off));
 		}
 
+		[Fact]
+		public void WithNotificationsOffNoRemindersAreScheduledWhenTheServicesEnd()
+		{
+			using (var game = new InProcessGame())
+			{
+				game.Run("press SettingsButton", "press NotificationButton");
+				int mark = game.Log.ToString().Length;
+				ServiceLocator.Destroy();
+				Assert.DoesNotContain("Scheduled #", game.Log.ToString().Substring(mark));
+			}
+		}
+
 		class FakeSettings : Settings
 		{
 			public object language;

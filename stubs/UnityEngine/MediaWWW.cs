@@ -73,6 +73,9 @@ namespace UnityEngine
             System.Threading.Interlocked.Decrement(ref s_Pending);
         }
 
+        // Nothing native is held here.
+        public void Dispose() { }
+
         public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
     }
 }

@@ -340,7 +340,7 @@ namespace Assets.Scripts.Framework.Services.ABTesting
 			else
 			{
 				DateTime? sessionTime = LoadSessionTime();
-				if (sessionTime != null && IsNewSession(sessionTime.Value))
+				if (sessionTime != null && IsNewSession(sessionTime.Value) && hasActiveTest)
 				{
 					Debug.Log ("[ABTest] It's a new session. Will track login.");
 

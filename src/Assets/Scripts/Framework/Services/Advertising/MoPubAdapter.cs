@@ -24,7 +24,7 @@ namespace Assets.Scripts.Framework.Services.Advertising
         private bool _bannerExists;
         /// <summary>
         /// Set while a newly created banner is still loading. It pauses the banner command queue
-        /// until BannerReady clears it.
+        /// until BannerReady or BannerFailed clears it.
         /// </summary>
         private bool _bannerLock;
         /// <summary>
@@ -192,15 +192,17 @@ namespace Assets.Scripts.Framework.Services.Advertising
 
         /// <summary>
         /// Asks the Android MoPub SDK directly through JNI whether a rewarded video is ready for
-        /// this id. Each call creates a new AndroidJavaClass.
+        /// this id. Each call creates a new AndroidJavaClass and disposes of it.
         /// </summary>
         public bool hasAdAvailableForAdUnitID(string adUnitID)
         {
-            AndroidJavaClass mopubClass = new AndroidJavaClass("com.mopub.common.MoPub");
-            return mopubClass.CallStatic<bool>("hasRewardedVideo", new object[]
+            using (AndroidJavaClass mopubClass = new AndroidJavaClass("com.mopub.common.MoPub"))
             {
-                adUnitID
-            });
+                return mopubClass.CallStatic<bool>("hasRewardedVideo", new object[]
+                {
+                    adUnitID
+                });
+            }
         }
 
         /// <summary>
@@ -397,7 +399,8 @@ namespace Assets.Scripts.Framework.Services.Advertising
         }
 
         /// <summary>
-        /// Create runs first and sets the lock, so the queued show waits until BannerReady.
+        /// Create runs first and sets the lock, so the queued show waits until BannerReady (or is
+        /// dropped by BannerFailed).
         /// </summary>
         public void ShowBanner()
         {
@@ -425,8 +428,8 @@ namespace Assets.Scripts.Framework.Services.Advertising
         }
 
         /// <summary>
-        /// Runs commands until the queue is empty or one of them sets the lock. BannerReady
-        /// restarts the draining.
+        /// Runs commands until the queue is empty or one of them sets the lock. BannerReady and
+        /// BannerFailed restart the draining.
         /// </summary>
         private void DequeueBannerOperation()
         {
@@ -508,6 +511,14 @@ namespace Assets.Scripts.Framework.Services.Advertising
         private void BannerFailed()
         {
             Debug.Log("[MoPubAdapter] Banner failed to load!");
+            // A new banner that fails is destroyed with its pending show, and the queue moves on.
+            if (_bannerLock)
+            {
+                _bannerLock = false;
+                _bannerCommandQueue.Dequeue();
+                DestroyMoPubBanner();
+                DequeueBannerOperation();
+            }
             _bannerVisible = false;
             FireListeners(AdEvent.BANNER_FAILED, ActiveBannerType.Value);
         }
@@ -706,9 +717,9 @@ namespace Assets.Scripts.Framework.Services.Advertising
                 _oneTimeListeners[eventType].Dequeue().Invoke(eventType, adUnit);
             }
 
-            // A listener that adds or removes a persistent listener for this event while it fires
-            // makes the list enumerator throw.
-            foreach (Action<AdEvent, TAdUnitType> listener in _listeners[eventType])
+            // A copy is walked, so a listener may add or remove a persistent listener for this event
+            // while it fires; the change applies from the next firing.
+            foreach (Action<AdEvent, TAdUnitType> listener in _listeners[eventType].ToList())
             {
                 listener.Invoke(eventType, adUnit);
             }

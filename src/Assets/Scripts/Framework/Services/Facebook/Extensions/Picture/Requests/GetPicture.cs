@@ -26,24 +26,28 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Picture.Requests
         private IEnumerator WaitForPicture(WWW www)
         {
             yield return www;
+            // Each read of www.texture makes a new texture, so it is read once, and only without an error.
+            Texture2D texture = www.error == null ? www.texture : null;
             // Covers network and HTTP errors.
             if (www.error != null) //handle when there is an error to get the picture (usually because we got throttled by the Facebook API)
             {
                 this._failureCallback.Invoke();
             }
-            else if (www.texture && www.texture.name == "" && www.texture.height == 8 && www.texture.width == 8) //Facebook returns a small black square when receiving a bad GET request
+            else if (texture && texture.name == "" && texture.height == 8 && texture.width == 8) //Facebook returns a small black square when receiving a bad GET request
             {
+                UnityEngine.Object.Destroy(texture);
                 this._failureCallback.Invoke();
             }
             else
             {
                 // When the texture is null and there is no error, neither callback runs, so the
                 // caller is never told.
-                if (www.texture != null)
+                if (texture != null)
                 {
-                    this._successCallback.Invoke(www.texture);
+                    this._successCallback.Invoke(texture);
                 }
             }
+            www.Dispose();
         }
     }
 }

@@ -16,11 +16,15 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score.Requests
             this._successCallback = successCallback;
             this._failureCallback = failureCallback;
 
-            // When FB is not initialized nothing is sent and neither callback runs.
+            // When FB is not initialized nothing is sent and the failure callback runs.
             if (FB.IsInitialized)
             {
                 // Graph parameters are strings, so the score is sent as its text form.
                 FB.API("/me/scores", HttpMethod.POST, this.Callback, new System.Collections.Generic.Dictionary<string, string>() { { "score", score.ToString() } });
+            }
+            else
+            {
+                this._failureCallback.Invoke();
             }
         }
 
