@@ -254,7 +254,7 @@ namespace GridSystem
 
 		#endregion
 
-		private int getMedianX (List<GridBlock> blocks)
+		private int getAverageX (List<GridBlock> blocks)
 		{
 			int sum = 0;
 
@@ -266,7 +266,7 @@ namespace GridSystem
 			return Mathf.RoundToInt((float)sum/(float)blocks.Count);
 		}
 
-		private int getMedianY (List<GridBlock> blocks)
+		private int getAverageY (List<GridBlock> blocks)
 		{
 			int sum = 0;
 
