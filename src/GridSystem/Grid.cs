@@ -279,12 +279,12 @@ namespace GridSystem
 		}
 
 		/// <summary>
-		/// Here px is the row and py the column, the reverse of the x,y order in
+		/// Here row comes first and column second, the reverse of the x,y order in
 		/// GetGridBlockAtGridPosition.
 		/// </summary>
-		public Vector3 GetGridWorldPosition(int px, int py)	// px and py is array element to be found world position
+		public Vector3 GetGridWorldPosition(int row, int column)	// row and column is array element to be found world position
 		{
-			return gridBlocks[px][py].gameObject.transform.position;
+			return gridBlocks[row][column].gameObject.transform.position;
 		}
 
 		/// <summary>
