@@ -11,10 +11,8 @@ public class AppSettings
 	{
 		get
 		{
-			string versionString = null;
 			var packageInfo = GetPackageInfo ();
-			versionString = packageInfo.Get<string>("versionName");
-			return versionString;
+			return packageInfo.Get<string>("versionName");
 		}
 	}
 
@@ -22,10 +20,8 @@ public class AppSettings
 	{
 		get
 		{
-			int buildNumberValue = 0;
 			var packageInfo = GetPackageInfo ();
-			buildNumberValue = packageInfo.Get<int> ("versionCode");
-			return buildNumberValue;
+			return packageInfo.Get<int> ("versionCode");
 		}
 	}
 
@@ -37,7 +33,6 @@ public class AppSettings
 		var packageManager = context.Call<AndroidJavaObject>("getPackageManager");
 		var packageName = context.Call<String>("getPackageName");
 		// Flags 0 requests the package info with no extra fields.
-		var packageInfo = packageManager.Call<AndroidJavaObject> ("getPackageInfo", packageName, 0 );
-		return packageInfo;
+		return packageManager.Call<AndroidJavaObject> ("getPackageInfo", packageName, 0 );
 	}
 }

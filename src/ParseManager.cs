@@ -93,8 +93,7 @@ public class ParseManager : MonoBehaviour, Provider {
 		ParseConfig.GetAsync().ContinueWith(task => {
 			// On failure only the error is stored; the waiting coroutine reports it and ends.
 			if (!task.IsFaulted && !task.IsCanceled) {
-				var config = task.Result;
-				_workerThreadConfig = config;
+				_workerThreadConfig = task.Result;
 			} else {
 				_workerThreadError = task.IsCanceled ? "cancelled" : task.Exception.GetBaseException().Message;
 			}

@@ -43,8 +43,7 @@ public class RetentionBehaviour : MonoBehaviour {
 		var analyticsProxy = ServiceLocator.GetAnalytics() as AnalyticsProxy;
 		if (analyticsProxy == null) { return null; }
 		// Retention events go only to an Adjust adapter; null when none is registered.
-		var analytics = analyticsProxy.implementations.FirstOrDefault(a => a is com.brataren.analytics.AdjustAndroidAdapter || a is com.brataren.analytics.AdjustIOSAdapter);
-		return analytics;
+		return analyticsProxy.implementations.FirstOrDefault(a => a is com.brataren.analytics.AdjustAndroidAdapter || a is com.brataren.analytics.AdjustIOSAdapter);
 	}
 }
 

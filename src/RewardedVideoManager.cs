@@ -118,7 +118,7 @@ public class RewardedVideoManager : Provider
 		// This value is passed as the interval in seconds, so the loop checks about once a minute
 		// and not 60 times per second.
 		int updateCountPerSecond = 60;
-		Coroutine coroutine = SceneAttachment.AttachCoroutine(UnscaledUpdateLoop(()=>
+		_timeCoroutine = SceneAttachment.AttachCoroutine(UnscaledUpdateLoop(()=>
 		{
 			if (hasActiveRerward)
 			{
@@ -139,7 +139,6 @@ public class RewardedVideoManager : Provider
 				_timeCoroutine = null;
 			}
 		}, updateCountPerSecond));
-		_timeCoroutine = coroutine;
 	}
 
 	void ExpireActiveReward()
@@ -258,9 +257,7 @@ public class RewardedVideoManager : Provider
 
 		// The HasKey check above ensures a stored value, so null is not deserialized here.
 		string serialized = ServiceLocator.GetDB().GetString(REWARD_KEY, null);
-		RewardedVideoState reward = Json.Deserialize<RewardedVideoState>(serialized);
-
-		return reward;
+		return Json.Deserialize<RewardedVideoState>(serialized);
 	}
 
 	void DeletePersistantReward()

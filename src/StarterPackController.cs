@@ -122,8 +122,7 @@ public class StarterPackController : UnityEngine.MonoBehaviour
 		private DateTime ConvertDateFromBynary (string date)
 		{
 			// Throws on a stored value that is not an Int64 string.
-			long temp = Convert.ToInt64(date);
-			return DateTime.FromBinary(temp);
+			return DateTime.FromBinary(Convert.ToInt64(date));
 		}
 	}
 }
