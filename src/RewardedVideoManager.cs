@@ -115,9 +115,8 @@ public class RewardedVideoManager : Provider
 
 	void StartTimeTracking()
 	{	
-		// This value is passed as the interval in seconds, so the loop checks about once a minute
-		// and not 60 times per second.
-		int updateCountPerSecond = 60;
+		// The loop checks about once a minute.
+		int updateIntervalSeconds = 60;
 		_timeCoroutine = SceneAttachment.AttachCoroutine(UnscaledUpdateLoop(()=>
 		{
 			if (hasActiveRerward)
@@ -138,7 +137,7 @@ public class RewardedVideoManager : Provider
 				SceneAttachment.KillCoroutine(_timeCoroutine);
 				_timeCoroutine = null;
 			}
-		}, updateCountPerSecond));
+		}, updateIntervalSeconds));
 	}
 
 	void ExpireActiveReward()
@@ -150,17 +149,17 @@ public class RewardedVideoManager : Provider
 		}
 	}
 
-	IEnumerator UnscaledUpdateLoop(Action update, int everySecond)
+	IEnumerator UnscaledUpdateLoop(Action update, int intervalSeconds)
 	{
 		float timeElapsed = 0;
 		while (true)
 		{
 			// Uses unscaled time so a paused timeScale does not stall expiry. The leftover time
 			// carries over: 61.2 s elapsed leaves 1.2 s toward the next tick.
-			if (timeElapsed > everySecond)
+			if (timeElapsed > intervalSeconds)
 			{
 				update();
-				timeElapsed -= everySecond;
+				timeElapsed -= intervalSeconds;
 			}			
 			timeElapsed += Time.unscaledDeltaTime;
 			yield return null;
