@@ -21,11 +21,11 @@ public class StarterPackModel : MonoBehaviour {
   TimeText.text = string.Format("{0}d {1}h", days, hours);
 
   float total = expiringDateTime.Subtract(firstDateTime).Hours + expiringDateTime.Subtract(firstDateTime).Days * 24;
-  float percentRemaining = hours + days * 24;
+  float hoursRemaining = hours + days * 24;
 
   // Ratio of hours left to total window hours, e.g. 36 of 72 gives 0.5; a window under one hour
   // makes total zero.
-  value = percentRemaining / total;
+  value = hoursRemaining / total;
  }
 
  void Update () {
