@@ -25,18 +25,18 @@ class LocalizationProvider : InitializeModelPopUp, Provider
 			return null;
 		}
 
-		Dictionary<int, string> temp = new Dictionary<int, string>();
+		Dictionary<int, string> fields = new Dictionary<int, string>();
 		string[] lines = langFile.text.Split("\n"[0]);
 		foreach (string line in lines)
 		{
 			if (!line.Trim().Equals(string.Empty) && !line.StartsWith("#"))
 			{
-				string[] temp1 = System.Text.RegularExpressions.Regex.Split(line, "##");
-				temp.Add((int) Enum.Parse(_keyEnumType, temp1[0].Trim().ToUpper()), temp1[1].Trim().Replace("\\n", "\n"));
+				string[] keyAndText = System.Text.RegularExpressions.Regex.Split(line, "##");
+				fields.Add((int) Enum.Parse(_keyEnumType, keyAndText[0].Trim().ToUpper()), keyAndText[1].Trim().Replace("\\n", "\n"));
 			}
 		}
 
-		return temp;
+		return fields;
 	}
 
 
