@@ -180,7 +180,7 @@ namespace Assets.Scripts.Framework.Services
             }
 
             //get service
-            return (T)(object)serviceDict[serviceType];
+            return (T)serviceDict[serviceType];
         }
 
         #endregion

@@ -14,8 +14,7 @@ namespace Assets.Scripts.Framework.Services.AudioService.SFX
         public static EffectPlayer NewPlayer()
         {
             GameObject go = new GameObject("EffectPlayer");
-            EffectPlayer newPlayerInstance = go.AddComponent<EffectPlayer>();
-            return newPlayerInstance;
+            return go.AddComponent<EffectPlayer>();
         }
 
         public void PlayEffect(Effect effect)
