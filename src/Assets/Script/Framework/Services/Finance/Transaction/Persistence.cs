@@ -21,26 +21,26 @@ namespace Assets.Script.Framework.Services.Finance.Transaction
 		{
 			StringBuilder sb = new StringBuilder();
 
-			EncryptedLocalWriter sveWriter = null;
+			EncryptedLocalWriter saveWriter = null;
 			EncryptedLocalWriter signWriter = null;
 			try
 			{
-				sveWriter = new EncryptedLocalWriter(FILE, ENCRYPTIONKEY, ENCRYPTIONIV);
+				saveWriter = new EncryptedLocalWriter(FILE, ENCRYPTIONKEY, ENCRYPTIONIV);
 				signWriter = new EncryptedLocalWriter(SIGN, ENCRYPTIONKEY, ENCRYPTIONIV);
 
 				sb.Append(SALT);
 
 				foreach (com.brataren.tentenworld.finance.transactions.Transaction transaction in transactions)
 				{
-					string comp = transaction.ToString();
+					string line = transaction.ToString();
 
-					sb.Append(comp);
-					sveWriter.WriteLine(comp);
+					sb.Append(line);
+					saveWriter.WriteLine(line);
 				}
 
 				sb.Append(SALT);
 
-				sveWriter.Close();
+				saveWriter.Close();
 				signWriter.WriteLine(MD5Tool.CalculateMD5Hash(sb.ToString()));
 				signWriter.Close();
 			}
@@ -51,9 +51,9 @@ namespace Assets.Script.Framework.Services.Finance.Transaction
 			}
 			finally
 			{
-				if (sveWriter != null)
+				if (saveWriter != null)
 				{
-					sveWriter.Close();
+					saveWriter.Close();
 				}
 				if (signWriter != null)
 				{
@@ -70,16 +70,16 @@ namespace Assets.Script.Framework.Services.Finance.Transaction
 			StringBuilder sb = new StringBuilder();
 			bool valid = false;
 
-			EncryptedLocalReader sveReader = null;
+			EncryptedLocalReader saveReader = null;
 			EncryptedLocalReader signReader = null;
 			try
 			{
-				sveReader = new EncryptedLocalReader(FILE, ENCRYPTIONKEY, ENCRYPTIONIV);
+				saveReader = new EncryptedLocalReader(FILE, ENCRYPTIONKEY, ENCRYPTIONIV);
 				signReader = new EncryptedLocalReader(SIGN, ENCRYPTIONKEY, ENCRYPTIONIV);
 
 				confirmSign = signReader.ReadLine();
 
-				string line = sveReader.ReadLine();
+				string line = saveReader.ReadLine();
 
 				sb.Append(SALT);
 
@@ -94,14 +94,14 @@ namespace Assets.Script.Framework.Services.Finance.Transaction
 
 					sb.Append(line);
 
-					line = sveReader.ReadLine();
+					line = saveReader.ReadLine();
 				}
 
 				sb.Append(SALT);
 
 				string actualSign = MD5Tool.CalculateMD5Hash(sb.ToString());
 				valid = actualSign.Equals(confirmSign);
-				sveReader.Close();
+				saveReader.Close();
 				signReader.Close();
 			}
 			catch (Exception e)
@@ -112,9 +112,9 @@ namespace Assets.Script.Framework.Services.Finance.Transaction
 			}
 			finally
 			{
-				if (sveReader != null)
+				if (saveReader != null)
 				{
-					sveReader.Close();
+					saveReader.Close();
 				}
 				if (signReader != null)
 				{
