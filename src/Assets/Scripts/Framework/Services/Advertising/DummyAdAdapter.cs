@@ -91,16 +91,16 @@ namespace Assets.Scripts.Framework.Services.Advertising
 			return true;
 		}
 
-		public void ShowInterstitial(T x, bool reloadAfterDismiss = false)
+		public void ShowInterstitial(T unitType, bool reloadAfterDismiss = false)
 		{
-			Log ("Showing interstitial of type: "+x);
+			Log ("Showing interstitial of type: "+unitType);
 			FireListeners (AdEvent.INTERSTITIAL_SHOWN,default(T));
 			FireListeners (AdEvent.INTERSTITIAL_DISMISSED,default(T));
 		}
 
-		public void PrepareInterstitial(T x)
+		public void PrepareInterstitial(T unitType)
 		{
-			Log ("Preparing interstitial of type: "+x);
+			Log ("Preparing interstitial of type: "+unitType);
 			FireListeners (AdEvent.INTERSTITIAL_LOADED,default(T));
 		}
 
