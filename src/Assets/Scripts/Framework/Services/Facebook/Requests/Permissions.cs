@@ -52,8 +52,8 @@ namespace Assets.Scripts.Framework.Services.Facebook.Requests
             var grantedPerms = new String[perms.Count];
             for (int i = 0; i < perms.Count; i++)
             {
-                var alist = (IDictionary)perms[i];
-                grantedPerms[i] = (string)alist["permission"];
+                var entry = (IDictionary)perms[i];
+                grantedPerms[i] = (string)entry["permission"];
             }
 
             return grantedPerms;

@@ -124,7 +124,7 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score
 
         public void GetScoredFriends(Facebook fbProvider, bool includeSelf, Action<ScoredFBUser[]> successCallback, Action failureCallback)
         {
-            var screenIsValid = true;
+            var allCached = true;
 
             //1. Get Facebook Friends
             var friends = fbProvider.GetFriends();
@@ -158,12 +158,12 @@ namespace Assets.Scripts.Framework.Services.Facebook.Extensions.Score
                 }
                 else
                 {
-                    screenIsValid = false;
+                    allCached = false;
                     break;
                 }
             }
 
-            if (screenIsValid)
+            if (allCached)
             {
                 res.Sort(new ScoreComparer());
                 successCallback(res.ToArray());
