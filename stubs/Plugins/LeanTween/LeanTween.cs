@@ -42,22 +42,22 @@ public class LeanTween : MonoBehaviour
 
     public static LTDescr value(GameObject gameObject, Action<float> callOnUpdate, float from, float to, float time)
     {
-        return Add(gameObject, time, () => r => callOnUpdate(L(from, to, r)));
+        return Add(gameObject, time, () => r => callOnUpdate(Lerp(from, to, r)));
     }
 
     public static LTDescr value(GameObject gameObject, Action<Color> callOnUpdate, Color from, Color to, float time)
     {
-        return Add(gameObject, time, () => r => callOnUpdate(new Color(L(from.r, to.r, r), L(from.g, to.g, r), L(from.b, to.b, r), L(from.a, to.a, r))));
+        return Add(gameObject, time, () => r => callOnUpdate(new Color(Lerp(from.r, to.r, r), Lerp(from.g, to.g, r), Lerp(from.b, to.b, r), Lerp(from.a, to.a, r))));
     }
 
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
-        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.position; return r => t.position = L(from, to, r); });
+        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.position; return r => t.position = Lerp(from, to, r); });
     }
 
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
     {
-        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.localPosition; return r => t.localPosition = L(from, to, r); });
+        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.localPosition; return r => t.localPosition = Lerp(from, to, r); });
     }
 
     public static LTDescr moveLocalY(GameObject gameObject, float to, float time)
@@ -66,13 +66,13 @@ public class LeanTween : MonoBehaviour
         {
             var t = gameObject.transform;
             var from = t.localPosition.y;
-            return r => { var p = t.localPosition; p.y = L(from, to, r); t.localPosition = p; };
+            return r => { var p = t.localPosition; p.y = Lerp(from, to, r); t.localPosition = p; };
         });
     }
 
     public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
     {
-        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.localEulerAngles; return r => t.localEulerAngles = L(from, to, r); });
+        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.localEulerAngles; return r => t.localEulerAngles = Lerp(from, to, r); });
     }
 
     public static LTDescr rotateZ(GameObject gameObject, float to, float time)
@@ -81,13 +81,13 @@ public class LeanTween : MonoBehaviour
         {
             var t = gameObject.transform;
             var from = t.eulerAngles.z;
-            return r => { var e = t.eulerAngles; e.z = L(from, to, r); t.eulerAngles = e; };
+            return r => { var e = t.eulerAngles; e.z = Lerp(from, to, r); t.eulerAngles = e; };
         });
     }
 
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
-        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.localScale; return r => t.localScale = L(from, to, r); });
+        return Add(gameObject, time, () => { var t = gameObject.transform; var from = t.localScale; return r => t.localScale = Lerp(from, to, r); });
     }
 
     /// <summary>Fades the UI graphic (Image, Text...) on the rect's object.</summary>
@@ -98,7 +98,7 @@ public class LeanTween : MonoBehaviour
             var graphic = rectTransform.GetComponent<Graphic>();
             if (graphic == null) return r => { };
             var from = graphic.color.a;
-            return r => { var c = graphic.color; c.a = L(from, to, r); graphic.color = c; };
+            return r => { var c = graphic.color; c.a = Lerp(from, to, r); graphic.color = c; };
         });
     }
 
@@ -171,7 +171,7 @@ public class LeanTween : MonoBehaviour
     }
 
     // The end ratio gives the end value exactly.
-    private static float L(float from, float to, float r) { return r == 1f ? to : from + (to - from) * r; }
+    private static float Lerp(float from, float to, float r) { return r == 1f ? to : from + (to - from) * r; }
 
-    private static Vector3 L(Vector3 from, Vector3 to, float r) { return new Vector3(L(from.x, to.x, r), L(from.y, to.y, r), L(from.z, to.z, r)); }
+    private static Vector3 Lerp(Vector3 from, Vector3 to, float r) { return new Vector3(Lerp(from.x, to.x, r), Lerp(from.y, to.y, r), Lerp(from.z, to.z, r)); }
 }
