@@ -18,23 +18,23 @@ namespace Area730.Notifications
 
     public class NotificationBuilder
     {
-        private readonly Notification _n;
+        private readonly Notification _notification;
 
         public NotificationBuilder(int id, string title, string body)
         {
-            _n = new Notification { id = id, title = title, body = body };
+            _notification = new Notification { id = id, title = title, body = body };
         }
 
-        public NotificationBuilder setDefaults(int defaults) { _n.defaults = defaults; return this; }
-        public NotificationBuilder setAlertOnlyOnce(bool alertOnlyOnce) { _n.alertOnlyOnce = alertOnlyOnce; return this; }
-        public NotificationBuilder setAutoCancel(bool autoCancel) { _n.autoCancel = autoCancel; return this; }
-        public NotificationBuilder setDelay(TimeSpan delay) { _n.delay = delay; return this; }
-        public NotificationBuilder setLargeIcon(string icon) { _n.largeIcon = icon; return this; }
-        public NotificationBuilder setSmallIcon(string icon) { _n.smallIcon = icon; return this; }
+        public NotificationBuilder setDefaults(int defaults) { _notification.defaults = defaults; return this; }
+        public NotificationBuilder setAlertOnlyOnce(bool alertOnlyOnce) { _notification.alertOnlyOnce = alertOnlyOnce; return this; }
+        public NotificationBuilder setAutoCancel(bool autoCancel) { _notification.autoCancel = autoCancel; return this; }
+        public NotificationBuilder setDelay(TimeSpan delay) { _notification.delay = delay; return this; }
+        public NotificationBuilder setLargeIcon(string icon) { _notification.largeIcon = icon; return this; }
+        public NotificationBuilder setSmallIcon(string icon) { _notification.smallIcon = icon; return this; }
 
         public Notification build()
         {
-            return _n;
+            return _notification;
         }
     }
 
