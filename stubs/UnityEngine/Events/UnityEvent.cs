@@ -10,9 +10,6 @@ namespace UnityEngine.Events
         protected readonly List<UnityAction> listeners = new List<UnityAction>();
 
         public void RemoveAllListeners() { listeners.Clear(); }
-
-        // Stand-in only: how many listeners are registered (the player can tell a wired button).
-        public int listenerCount { get { return listeners.Count; } }
     }
 
     [System.Serializable]
