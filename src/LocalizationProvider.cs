@@ -4,7 +4,7 @@ using System.Linq;
 using Assets.Scripts.Framework.Services;
 using UnityEngine;
 
-class LocalizationProvider : InitializeModelPopUp, Provider
+class LocalizationProvider : Localization, Provider
 {
 	private Dictionary<int, string> _localizedFields       = new Dictionary<int, string>();
 	private System.Type _keyEnumType;

@@ -112,7 +112,7 @@ namespace Tests
 			{
 				StandIn.Reset();
 				StandIn.RegisterResource("Localization/DE", new TextAsset("# title\nSETTINGS ## Einstellungen\nsounds_on ## Ton\\nan\n"));
-				var provider = (InitializeModelPopUp)Activator.CreateInstance(typeof(LocalizedText).Assembly.GetType("LocalizationProvider"),
+				var provider = (Localization)Activator.CreateInstance(typeof(LocalizedText).Assembly.GetType("LocalizationProvider"),
 					new[] { Language.DE }, typeof(LocalizationKeys));
 				provider.ChangeLanguage(Language.EN);
 				Assert.Equal(Language.NONE, provider.activeLanguage);

@@ -127,9 +127,9 @@ namespace Assets.Scripts.Framework.Services
             return GetService<Audio>(Service.Audio);
         }
 
-        public static InitializeModelPopUp GetLocalization()
+        public static Localization GetLocalization()
         {
-            return GetService<InitializeModelPopUp>(Service.Localization);
+            return GetService<Localization>(Service.Localization);
         }
 
         public static Challenge GetChallenge()
