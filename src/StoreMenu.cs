@@ -31,7 +31,7 @@ public class StoreMenu : ExpandingMenu
         // has a matching "itemClicked".
         SendStoreFunnelEvent("itemClicked");
         LoadingCircle.Show();
-        ServiceLocator.GetStore().PurchaseProductWithType(3, 
+        ServiceLocator.GetStore().PurchaseProductWithType(StoreType.COIN_DOUBLER, 
             (product) => {
                 // The loading circle is hidden first on every callback path, so no outcome leaves
                 // it on screen.
@@ -51,7 +51,7 @@ public class StoreMenu : ExpandingMenu
                 popup.ShowSingleButton();
 
                 // Logged before UpdatePrices, which reads the products list again.
-                SendIAPEvent(3);
+                SendIAPEvent(StoreType.COIN_DOUBLER);
                 SendStoreFunnelEvent("success");
 
                 // Refreshing disables the doubler button once StoreManager reports it owned.
@@ -80,7 +80,7 @@ public class StoreMenu : ExpandingMenu
     {
         SendStoreFunnelEvent("itemClicked");
         LoadingCircle.Show();
-        ServiceLocator.GetStore().PurchaseProductWithType(4, 
+        ServiceLocator.GetStore().PurchaseProductWithType(StoreType.REMOVE_ADS, 
             (product) => {
                 LoadingCircle.Hide();                
                 // Ad removal is granted before any UI work, in the same order as the doubler.
@@ -94,7 +94,7 @@ public class StoreMenu : ExpandingMenu
                 );       
                 popup.ShowSingleButton();
                 
-                SendIAPEvent(4);
+                SendIAPEvent(StoreType.REMOVE_ADS);
                 SendStoreFunnelEvent("success");
 
                 UpdatePrices();
@@ -219,17 +219,17 @@ public class StoreMenu : ExpandingMenu
     {
         Product[] products = ServiceLocator.GetStore().products;
         
-        Product mediumPackProduct = System.Linq.Enumerable.First(products, st => st.type == 1);
+        Product mediumPackProduct = System.Linq.Enumerable.First(products, st => st.type == ProductType.PACK_MEDIUM);
         mediumPackRewardText.text = mediumPackProduct.reward.ToString();
         // Price and currency are joined with no separator, for example "0.99" and "USD" give
         // "0.99USD".
         mediumPackPriceText.text = mediumPackProduct.priceText + mediumPackProduct.currencyText;
 
-        Product largePackProduct = System.Linq.Enumerable.First(products, st => st.type == 2);
+        Product largePackProduct = System.Linq.Enumerable.First(products, st => st.type == ProductType.PACK_LARGE);
         largePackRewardText.text = largePackProduct.reward.ToString();
         largePackPriceText.text = largePackProduct.priceText + largePackProduct.currencyText;
         
-        Product xlargePackProduct = System.Linq.Enumerable.First(products, st => st.type == 6);
+        Product xlargePackProduct = System.Linq.Enumerable.First(products, st => st.type == ProductType.PACK_XLARGE);
         xlargePackRewardText.text = xlargePackProduct.reward.ToString();
         xlargePackPriceText.text = xlargePackProduct.priceText + xlargePackProduct.currencyText;
 
@@ -237,8 +237,8 @@ public class StoreMenu : ExpandingMenu
         this.coinDoublerButton.interactable = !MergedServiceProvider.GetService<StoreManager>().hasCoinDoubler;
         this.removeAdsButton.interactable = !MergedServiceProvider.GetService<StoreManager>().hasRemoveAds;
 
-        Product coinDobuler = System.Linq.Enumerable.First(products, st => st.type == 3);
-        Product removeAdsProduct = System.Linq.Enumerable.First(products, st => st.type == 4);
+        Product coinDobuler = System.Linq.Enumerable.First(products, st => st.type == StoreType.COIN_DOUBLER);
+        Product removeAdsProduct = System.Linq.Enumerable.First(products, st => st.type == StoreType.REMOVE_ADS);
 
         this.coinDoublerPriceText.text = coinDobuler.priceText + coinDobuler.currencyText;
         this.removeAdsPriceText.text = removeAdsProduct.priceText + removeAdsProduct.currencyText;
