@@ -254,7 +254,7 @@ public class GameOverMenu : Menu {
 			// Starts the count from what the label already shows, so a restart resumes instead of
 			// jumping to zero. Example: label "5", target 20 gives a start fraction of 0.25. A
 			// zero target starts at 0 to avoid dividing by zero.
-			float beginProgress = targetValue != 0 ? (float)textValue / (float)targetValue : 0;
+			float beginProgress = targetValue != 0 ? (float)textValue / targetValue : 0;
 			LeanTween.value(gameObject, delegate(float value) {
 				targetText.text = Mathf.CeilToInt(targetValue * value).ToString();
 			}, beginProgress, 1, duration).setEase(LeanTweenType.easeOutQuad).setOnComplete(() => {

@@ -70,7 +70,7 @@ public class RewardedVideoPopup : Popup
 			popup.ShowSingleButton();
 
 			RewardedVideoManager.TrackEvent("purchaseSuccess");
-			SendIAPEvent((int)StoreType.COIN_DOUBLER);
+			SendIAPEvent(StoreType.COIN_DOUBLER);
 			UpdateIAPUI();
 
 			return true;

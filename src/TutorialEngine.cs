@@ -81,7 +81,7 @@ public class TutorialEngine : Subscriber {
 
         float halfWidth = Screen.width * 0.5f;
         float halfHeight = Screen.height * 0.5f;
-        float scaleFactor = Screen.height / (float) 740;
+        float scaleFactor = Screen.height / 740f;
 
         List<Rect> rects = new List<Rect>();
 

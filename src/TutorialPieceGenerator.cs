@@ -77,7 +77,7 @@ public class TutorialPieceGenerator : ScriptableObject, IPieceGenerator
 
     IPiece GeneratePiece(TutorialStep step)
     {
-        GameObject pieceObject = Instantiate(piecePrefab) as GameObject;
+        GameObject pieceObject = Instantiate(piecePrefab);
         Piece piece = pieceObject.GetComponent<Piece>();
 		 piece.Init(messageBus);
 

@@ -90,7 +90,7 @@ public class UIMaskRenderer : MonoBehaviour {
     }
 
     void AddSquareMaskOn(Rect rect) {
-        GameObject squareGO = Instantiate(maskSquarePrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject squareGO = Instantiate(maskSquarePrefab, Vector3.zero, Quaternion.identity);
         
         if (squareGO != null) {
             RectTransform squareRect = squareGO.GetComponent<RectTransform>();
