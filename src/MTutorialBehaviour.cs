@@ -60,8 +60,8 @@ public class MTutorialBehaviour : MonoBehaviour, MessageBus.Subscriber {
 		collider.enabled = true;
 		// Defaults to true, so a device without the key counts as first display; the key is then
 		// written false, which makes this branch run at most once per stored database.
-		bool isNewInsider = Assets.Scripts.Framework.Services.ServiceLocator.GetDB().GetBool(M_FIRST_DISPLAY_KEY, true);
-		if (isNewInsider) {
+		bool isFirstDisplay = Assets.Scripts.Framework.Services.ServiceLocator.GetDB().GetBool(M_FIRST_DISPLAY_KEY, true);
+		if (isFirstDisplay) {
 			questionMarkGO.SetActive(true);
 			Assets.Scripts.Framework.Services.ServiceLocator.GetDB().SetBool(M_FIRST_DISPLAY_KEY, false);
 		}

@@ -245,7 +245,7 @@ public class MultiPieceTutorial : MonoBehaviour, MessageBus.Subscriber {
     /// Highlight the specified array of piece and grid positions.
     /// </summary>
     private void HighlightPieces(IPiece piece) {
-        List<GridSystem.GridBlock> disabledGridBlocks = new List<GridSystem.GridBlock>();
+        List<GridSystem.GridBlock> targetGridBlocks = new List<GridSystem.GridBlock>();
         List<Rect> highlightRects = new List<Rect>();
         // Placement steps highlight each target cell. Rotation steps highlight only the piece.
         if (!this.Steps[this.step].isRotating) {
@@ -257,7 +257,7 @@ public class MultiPieceTutorial : MonoBehaviour, MessageBus.Subscriber {
 
                 highlightRects.Add(new Rect(block.transform.position, new Vector2(100, 100)));
 
-                disabledGridBlocks.Add(block);
+                targetGridBlocks.Add(block);
             }
         }
         highlightRects.Add(new Rect(((Piece)piece).transform.position, new Vector2(150, 150)));
@@ -265,7 +265,7 @@ public class MultiPieceTutorial : MonoBehaviour, MessageBus.Subscriber {
         this.SetHighlights(null, highlightRects.ToArray());
         // Clears isDisabled on just the target cells, after DisableAllBlocks has disabled the
         // whole board.
-        this.SetGridBlocksState(disabledGridBlocks.ToArray(), false);
+        this.SetGridBlocksState(targetGridBlocks.ToArray(), false);
     }
 
     /// <summary>

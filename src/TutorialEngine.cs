@@ -123,8 +123,8 @@ public class TutorialEngine : Subscriber {
                 break;
 
             case Topic.PIECE_PLACE:
-                IPiece variantPiece = (IPiece)anEvent.origin;
-                OnPiecePlace(variantPiece);
+                IPiece placedPiece = (IPiece)anEvent.origin;
+                OnPiecePlace(placedPiece);
                 break;
 
             case Topic.PIECE_ROTATE:
