@@ -81,7 +81,7 @@ public class TutorialEngine : Subscriber {
 
         float halfWidth = Screen.width * 0.5f;
         float halfHeight = Screen.height * 0.5f;
-        float scaleFactor = Screen.height / (float) 740;
+        float scaleFactor = Screen.height / 740f;
 
         List<Rect> rects = new List<Rect>();
 
@@ -123,8 +123,8 @@ public class TutorialEngine : Subscriber {
                 break;
 
             case Topic.PIECE_PLACE:
-                IPiece variantPiece = (IPiece)anEvent.origin;
-                OnPiecePlace(variantPiece);
+                IPiece placedPiece = (IPiece)anEvent.origin;
+                OnPiecePlace(placedPiece);
                 break;
 
             case Topic.PIECE_ROTATE:
