@@ -29,11 +29,10 @@ public class BlockAnimationManager : Provider, IBlockAnimationManager
 	{
 		if (_dataDictionary.ContainsKey (key)) {
 			var prefab = _dataDictionary [key].prefab;
-			var go = GameObject.Instantiate (prefab) as GameObject;
+			var go = GameObject.Instantiate (prefab);
 			go.transform.eulerAngles = _dataDictionary [key].rotation;
 
-			var result = go.GetComponent<MergeAnimation>();
-			return result;
+			return go.GetComponent<MergeAnimation>();
 		}
 		return null;
 	}
@@ -46,10 +45,9 @@ public class BlockAnimationManager : Provider, IBlockAnimationManager
 	{
 		if (_dataDictionary.ContainsKey (key)) {
 			var prefab = _dataDictionary [key].sevenPrefab;
-			var go = GameObject.Instantiate (prefab) as GameObject;
+			var go = GameObject.Instantiate (prefab);
 			go.transform.eulerAngles = _dataDictionary [key].rotation;
-			var result = go.GetComponent<MergeAnimation> ();
-			return result;
+			return go.GetComponent<MergeAnimation> ();
 		}
 		return null;
 	}

@@ -88,8 +88,7 @@ public class ExplosionAction : MonoBehaviour, IAction
 
 	IList<GridBlock> GetEffectedGridBlocks(GridBlock startingGridBlock)
 	{
-		var result = GetNeighborsOfGridBlock (startingGridBlock.gridPosition.x, startingGridBlock.gridPosition.y);
-		return result;
+		return GetNeighborsOfGridBlock (startingGridBlock.gridPosition.x, startingGridBlock.gridPosition.y);
 	}
 
 	/// <summary>

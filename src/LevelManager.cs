@@ -260,9 +260,8 @@ public class LevelManager : Assets.Scripts.Framework.Services.Provider
 
 		// XP required for a level is:
 		// A * n + B * ( n * ( n + 1 ) / 2 )^2 where "n" is the level minus one
-		int value = Mathf.RoundToInt(Configuration.DefaultConfiguration.levelBaseExperience * n + 
+		return Mathf.RoundToInt(Configuration.DefaultConfiguration.levelBaseExperience * n + 
 			Configuration.DefaultConfiguration.levelBaseMultiplier * Mathf.Pow((n * (n + 1)) / 2.0f, 2.0f));
-		return value;
 	}
 
 	/// <summary>

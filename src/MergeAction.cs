@@ -165,7 +165,7 @@ public class MergeAction : IAction, MessageBus.Subscriber
 		};
 
 		Color fromColor = finalBlock.color;
-		Color toColor = _blockGenerator.GetPrefab ((BlockType)(finalBlock.type) + 1).color;
+		Color toColor = _blockGenerator.GetPrefab (finalBlock.type + 1).color;
 		LeanTween.value (finalBlock.transform.gameObject, LerpRendererColors, fromColor, toColor, 0.4f).setOnComplete (delegate 
 		{
 			for (int i = 0; i < animations.Length; i++) 
@@ -229,10 +229,9 @@ public class MergeAction : IAction, MessageBus.Subscriber
 		{
 			if (gridBlock.element.GetBlock () != lastAddedBlock) 
 			{
-				var block = gridBlock.element;
-				var blockScript = block.GetBlock();
+				var block = gridBlock.element.GetBlock();
 				gridBlock.RemoveElement ();
-				blockScript.Destroy ();
+				block.Destroy ();
 			}
 		}
 
@@ -327,9 +326,8 @@ public class MergeAction : IAction, MessageBus.Subscriber
 			}
 		}
 
-		string[] result;
 		// Negative offsets keep their minus sign in the key, e.g. "-10".
-		result = groups.Select( (gbs) => {
+		return groups.Select( (gbs) => {
 			return gbs.Aggregate(string.Empty, (key, gb) => 
 			{
 				int x = (gb.gridPosition.x - lastAddedGridBlock.gridPosition.x);
@@ -337,7 +335,6 @@ public class MergeAction : IAction, MessageBus.Subscriber
 				return key + x + y;
 			});
 		}).ToArray ();
-		return result;
 	}
 
 	/// <summary>

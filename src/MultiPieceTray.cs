@@ -137,10 +137,9 @@ public class MultiPieceTray : PieceTray
 					(Piece) pieceGenerator.Generate() :
 					(Piece) pieceGenerator.Generate(typePool != null ? typePool[i] : null, types[i], ignoreWeights);
 
-				int position = i;
 				piecesArray[i] = piece;
 
-				piece.transform.SetParent(PieceContainers[position]);
+				piece.transform.SetParent(PieceContainers[i]);
 				piece.transform.localPosition = Vector3.zero;
 				// 0.7 is the tray scale; MultiTrayPiece deselect tweens back to the same value.
 				piece.transform.localScale = Vector3.one * 0.7f;

@@ -152,7 +152,7 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
 	internal void CheckForRotationPiece ()
 	{		
 		// The rotation hint shows only for a piece with rotation enabled and more than one block.
-		bool pieceToRotate = CurrentPiece != null && ((Piece) CurrentPiece).isRotationEnabled && CurrentPiece.blocks.Count > 1;
+		bool pieceToRotate = CurrentPiece != null && CurrentPiece.isRotationEnabled && CurrentPiece.blocks.Count > 1;
 		SetActiveStatusOfRotationCircle(pieceToRotate);
 	}
 

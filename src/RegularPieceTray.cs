@@ -54,7 +54,7 @@ public class RegularPieceTray : PieceTray
 	protected override void HandleOnDragEnd (object sender, EventArgs e)
 	{
 		// Restores the hint after a drag only for a rotatable piece with more than one block.
-		if (pieces.Count > 0 && ((Piece) pieces[0]).isRotationEnabled && pieces[0].blocks.Count > 1)
+		if (pieces.Count > 0 && pieces[0].isRotationEnabled && pieces[0].blocks.Count > 1)
         {
             rotateCircleAnimator.SetBool("Rotate", true);
             rotateCircleAnimator.transform.GetComponent<UnityEngine.SpriteRenderer>().enabled = true;

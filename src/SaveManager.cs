@@ -40,8 +40,7 @@ public class SaveManager : MonoBehaviour {
 	public static GameData GetSavedGameState() {
 		// Call only when HasSavedGame is true.
 		var serializedGameState = ServiceLocator.GetDB().GetString(SAVE_GAME_KEY);
-		var gameState = Json.Deserialize<GameData>(serializedGameState);
-		return gameState;
+		return Json.Deserialize<GameData>(serializedGameState);
 	}
 
 	public static void RemoveSavedGame() {
