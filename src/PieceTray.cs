@@ -16,7 +16,7 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
 	private UnityEngine.GameObject previewAnchor;
 
 	private SpawnPieceController spawnPieceController;
-    private IPiece lastActivePiece;
+    private IPiece lastCreatedPiece;
 
     protected MessageBus _messageBus;
 
@@ -109,11 +109,11 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
     {
         get
         {
-            return lastActivePiece;
+            return lastCreatedPiece;
         }
         set 
         {
-            lastActivePiece = value;
+            lastCreatedPiece = value;
         }
     }
 
