@@ -24,7 +24,7 @@ public class Piece : MonoBehaviour, IPiece
     private float _previousLerpValue;
     private float _previousLerpXValue;
     private float _floatDistance;
-    private float _Xpos;
+    private float _floatXDistance;
 
     protected List<IBlock> _blocks = new List<IBlock>();
     
@@ -184,13 +184,13 @@ public class Piece : MonoBehaviour, IPiece
             float lerpInverse = elapsedSeconds / transitionTime;
 
             // For 0.2 s after the drag starts the piece eases up by _floatDistance and across by
-            // _Xpos, added in steps so the finger movement above is kept; the first event after
+            // _floatXDistance, added in steps so the finger movement above is kept; the first event after
             // the window adds what is left (Lerp clamps at 1).
-            if (_didStartDrag && (lerpInverse < 1f || _previousLerpValue != _floatDistance || _previousLerpXValue != _Xpos)) {
+            if (_didStartDrag && (lerpInverse < 1f || _previousLerpValue != _floatDistance || _previousLerpXValue != _floatXDistance)) {
                 float lerpValue = Mathf.Lerp(0f, _floatDistance, lerpInverse);
                 float jumpDistance = lerpValue - _previousLerpValue;
 
-                float lerpXValue = Mathf.Lerp(0f, _Xpos, lerpInverse);
+                float lerpXValue = Mathf.Lerp(0f, _floatXDistance, lerpInverse);
                 float jumpX = lerpXValue - _previousLerpXValue;
 
                 transform.position += new Vector3(jumpX, jumpDistance,0.0f);
@@ -212,7 +212,7 @@ public class Piece : MonoBehaviour, IPiece
             // Lifts the piece so its lowest block ends 4 units above the touch point and is not
             // hidden under the finger.
             _floatDistance = (touch.y - lowestBlock.transform.position.y) + 4f;
-            _Xpos = touch.x - transform.position.x;
+            _floatXDistance = touch.x - transform.position.x;
             _previousLerpXValue = 0;
 
             DragStart();
