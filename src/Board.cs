@@ -323,9 +323,9 @@ public class Board : MonoBehaviour, IBoard, ISaveNode, MessageBus.Subscriber
 				if (gridBlock == null) return false;
 				if (gridBlock.HasElement() || gridBlock.isDisabled) return false;
 				if (placeTo.Contains (gridBlock)) return false;
-				var fixedX = block.transform.GetComponent<FixedGridPosition> ();
-				if (fixedX != null) {
-					if (!fixedX.x.Contains(gridBlock.gridPosition.x) || !fixedX.y.Contains(gridBlock.gridPosition.y))
+				var fixedPosition = block.transform.GetComponent<FixedGridPosition> ();
+				if (fixedPosition != null) {
+					if (!fixedPosition.x.Contains(gridBlock.gridPosition.x) || !fixedPosition.y.Contains(gridBlock.gridPosition.y))
 						return false;
 				}
 				placeTo.Add (gridBlock);
@@ -379,15 +379,15 @@ public class Board : MonoBehaviour, IBoard, ISaveNode, MessageBus.Subscriber
 					var weakMergeAction = new WeakReference (mergeAction);
 					
           mergeAction.callback = () => { 
-						var mergeAction_x = weakMergeAction.Target as MergeAction;
+						var strongMergeAction = weakMergeAction.Target as MergeAction;
 
-						if (mergeAction_x == null)
+						if (strongMergeAction == null)
 							return;
 
-						var result = (GridSystem.GridBlock)mergeAction_x.returnValue;
+						var result = (GridSystem.GridBlock)strongMergeAction.returnValue;
 
 						if (result != null) {
-							CheckForMerges (new List<GridSystem.GridBlock> () { result }, mergeAction_x.chainID);
+							CheckForMerges (new List<GridSystem.GridBlock> () { result }, strongMergeAction.chainID);
 						} else if (chainID != null) {
 							_messageBus.Publish (new MessageBus.Event (MessageBus.Topic.MERGE_CHAIN_END, this, new Dictionary<string, object> (){ { "chainID", chainID } }));
 						}
