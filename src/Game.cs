@@ -209,7 +209,7 @@ public class Game : MonoBehaviour, MessageBus.Subscriber
         if (Input.GetKeyDown(KeyCode.Escape))
         {
             // The back button is ignored while the loading circle is visible or an animation has
-            // input off (taps are off then too; closing a popup mid-animation left input off).
+            // input off (taps are off then too).
             if (!LoadingCircle.isVisible && EventSystem.current != null)
             {
                 menuManager.HandleBackButton();

@@ -27,7 +27,6 @@ public class Main : MonoBehaviour {
             MergedServiceProvider.Bind<LevelManager>(new LevelManager());
         }
     	if (!MergedServiceProvider.HasService<RewardedVideoManager>()) {
-            // Arguments are passed as given: 7200 and 2.
             MergedServiceProvider.Bind<RewardedVideoManager>(new RewardedVideoManager(7200, 2));
         }
         if (!ParseManager.isInitialized) {
