@@ -48,7 +48,7 @@ public class ScoreManager : Provider, ISaveNode, IScoreManager, MessageBus.Subsc
     private int _rawScore;
 
 	private MessageBus _messageBus;
-	private Dictionary<uint, List<IBlock[]>> _chainCounts = new Dictionary<uint, List<IBlock[]>>();
+	private Dictionary<uint, List<IBlock[]>> _chainMerges = new Dictionary<uint, List<IBlock[]>>();
 
     public void Init(float scoreMultiplier) {
         this.scoreMultiplier = scoreMultiplier;
@@ -119,13 +119,13 @@ public class ScoreManager : Provider, ISaveNode, IScoreManager, MessageBus.Subsc
 
 	private void OnBlocksMerge(IList<IBlock> mergedBlocks, uint chainID) {
 		merges++;
-		if (!_chainCounts.ContainsKey(chainID)) {
-			_chainCounts.Add(chainID, new List<IBlock[]>());
+		if (!_chainMerges.ContainsKey(chainID)) {
+			_chainMerges.Add(chainID, new List<IBlock[]>());
 		}
-		_chainCounts[chainID].Add(mergedBlocks.ToArray());
+		_chainMerges[chainID].Add(mergedBlocks.ToArray());
 
 		// Sound rises with the chain step; the fourth merge onward reuses the third-step effect.
-		switch (_chainCounts[chainID].Count) {
+		switch (_chainMerges[chainID].Count) {
             case 1:
                 ServiceLocator.GetAudio().PlayEffect(AudioService.Dictionary.Effect.MERGE);
 			    break;
@@ -148,7 +148,7 @@ public class ScoreManager : Provider, ISaveNode, IScoreManager, MessageBus.Subsc
 			: 1;
 
 		// Requires at least one prior merge for this chain ID; otherwise the lookup throws.
-		var currentChain = _chainCounts[chainID];
+		var currentChain = _chainMerges[chainID];
 		for (int i = 0; i < currentChain.Count; i++) {
 			var chain = currentChain[i];
 			var type = chain[0].type;
@@ -173,7 +173,7 @@ public class ScoreManager : Provider, ISaveNode, IScoreManager, MessageBus.Subsc
 			rawScore += originalIncreaseScore * chainMultiplier;
 		}
 		
-		_chainCounts.Remove(chainID);
+		_chainMerges.Remove(chainID);
 	}
 
 	private void OnEightExplode(IBlock[] explodedBlocks) {
