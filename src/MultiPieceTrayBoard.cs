@@ -163,11 +163,11 @@ public class MultiPieceTrayBoard : Board
     /// The game is over only when no non-empty tray slot holds a piece that fits; an all-empty tray
     /// counts as game over.
     /// </summary>
-    bool IsGameOver(IPiece[] piece)
+    bool IsGameOver(IPiece[] pieces)
     {
-        for (int i = 0; i < piece.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
-            if ((Piece)piece[i] != null && HasSpaceForPiece(piece[i]))
+            if ((Piece)pieces[i] != null && HasSpaceForPiece(pieces[i]))
             {
                 return false;
             }
