@@ -16,7 +16,7 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
 	private UnityEngine.GameObject previewAnchor;
 
 	private SpawnPieceController spawnPieceController;
-    private IPiece lastActivePiece;
+    private IPiece lastCreatedPiece;
 
     protected MessageBus _messageBus;
 
@@ -109,11 +109,11 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
     {
         get
         {
-            return lastActivePiece;
+            return lastCreatedPiece;
         }
         set 
         {
-            lastActivePiece = value;
+            lastCreatedPiece = value;
         }
     }
 
@@ -152,7 +152,7 @@ public class PieceTray : UnityEngine.MonoBehaviour, MessageBus.Subscriber
 	internal void CheckForRotationPiece ()
 	{		
 		// The rotation hint shows only for a piece with rotation enabled and more than one block.
-		bool pieceToRotate = CurrentPiece != null && ((Piece) CurrentPiece).isRotationEnabled && CurrentPiece.blocks.Count > 1;
+		bool pieceToRotate = CurrentPiece != null && CurrentPiece.isRotationEnabled && CurrentPiece.blocks.Count > 1;
 		SetActiveStatusOfRotationCircle(pieceToRotate);
 	}
 
